@@ -1,0 +1,9 @@
+using Agilent.MassSpectrometry.DataAnalysis;
+
+namespace Agilent.MassSpectrometry.MIDAC
+{
+    public interface IIntRange : IRange<int>
+    {
+        new IIntRange Clone();
+    }
+}
