@@ -1,3 +1,4 @@
+using Agilent.MassSpectrometry.MIDAC;
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     /// <summary>

@@ -442,7 +442,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 get { return m_separationTechnique; }
             }
 
-            Agilent.MassSpectrometry.MSStorageMode IImsFileInfo.TfsStorageMode
+            Agilent.MassSpectrometry.DataAnalysis.MSStorageMode IImsFileInfo.TfsStorageMode
             {
                 get { return m_tfsStorageMode; }
             }

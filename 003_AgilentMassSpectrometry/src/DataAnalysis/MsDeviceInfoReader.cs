@@ -5,7 +5,7 @@ using System.Data;
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     // Read device info (e.g., tof) from data file
-    internal class MsDeviceInfoReader : IBDAMsDeviceInfo2
+    internal class MsDeviceInfoReader : IBDAMsDeviceInfo2, IBDAMsDeviceInfoDisplayNames
     {
         /// <summary>
         /// Init runs here too, so the properties return the sentinel values before the first Read.

@@ -11,7 +11,7 @@ namespace Agilent.MassSpectrometry.MIDAC
   /// The concrete Double Center Width Range implementation.
   /// </summary>
   //==================================================================================================
-  public class DoubleCwRange : CenterRange<double>, IDoubleCenterRange
+  public class DoubleCwRange : CenterRange<double>, IDoubleCenterRange, DataAnalysis.IRange
   {
     //------------------------------------------------------------------------------------------------
     /// <summary>

@@ -12,7 +12,7 @@ namespace Agilent.MassSpectrometry.MIDAC
   /// Exposes double-based range object that represents the minimum and maximum value accessible by a device.
   /// </summary>
   //==================================================================================================
-  public class DoubleRange : Range<double>, IDoubleRange
+  public class DoubleRange : Range<double>, IDoubleRange, DataAnalysis.IRange
   {
     //------------------------------------------------------------------------------------------------
     /// <summary>

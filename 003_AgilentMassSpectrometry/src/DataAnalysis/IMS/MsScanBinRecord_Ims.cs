@@ -1,6 +1,6 @@
 using System;
 using Agilent.MassSpectrometry.DataAnalysis;
-using Agilent.MassSpectrometry.DataAnalysis.Ims;
+using Agilent.MassSpectrometry.DataAnalysis.IMS;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 {

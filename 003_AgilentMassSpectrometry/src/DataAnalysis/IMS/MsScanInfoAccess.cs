@@ -448,7 +448,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         //
                         Agilent.MassSpectrometry.ITofCal fileAverageTofCal = null;
                         ITofMassCalibrations tofMassCalReader = this;
-                        Agilent.MassSpectrometry.IonPolarity desiredPolarity = tofMassCalReader.CalibratedPolarities;
+                        Agilent.MassSpectrometry.DataAnalysis.IonPolarity desiredPolarity = tofMassCalReader.CalibratedPolarities;
                         // A file average calibration exists only for a single polarity. With mixed
                         // polarity, or when there is no calibration reader, the mass calibration
                         // stays null.
@@ -730,7 +730,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 ITofMassCalReader calReader = this.TofMassCalReader;
                 if (calReader != null)
                 {
-                    Agilent.MassSpectrometry.ITofMassCalInfo calInfo = calReader.GetMassCalInfo(desiredPolarity);
+                    Agilent.MassSpectrometry.DataAnalysis.ITofMassCalInfo calInfo = calReader.GetMassCalInfo(desiredPolarity);
                     if (calInfo != null)
                     {
                         short defaultCalId = calInfo.DefaultCalId;
@@ -856,7 +856,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 }
             }
         }
-        Agilent.MassSpectrometry.DataAnalysis.IMS.IImsFrameMethXmlData IMsScanInfoAccessInternal.FrameMethXmlData
+        Agilent.MassSpectrometry.DataAnalysis.IImsFrameMethXmlData IMsScanInfoAccessInternal.FrameMethXmlData
         {
             get
             {
