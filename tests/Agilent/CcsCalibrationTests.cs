@@ -9,7 +9,7 @@ namespace Tests.Agilent
         public void ReadsOverrideCalibrationAndConvertsBothWays()
         {
             IImsCcsInfoReader reader = new ImsCcsInfoReader();
-            reader.Read(TestData.Get("CcsCal.d"));
+            reader.Read(TestData.Get("Sample.d"));
 
             Assert.True(reader.HasSingleFieldCcsInformation);
             Assert.Equal(1.5, reader.TFix);
