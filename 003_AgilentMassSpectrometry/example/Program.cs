@@ -21,9 +21,13 @@ namespace AgilentMassSpectrometryExample
             }
             string dataFile = args[0];
             Console.WriteLine("Data file: " + dataFile);
+            Console.WriteLine("MassHunter data: " + BdaMsFileAccess.FileIsAMassHunterFile(dataFile)
+                + ", IMS data: " + BdaMsFileAccess.FileIsAMassHunterImsFile(dataFile));
             PrintContents(dataFile);
             PrintCcsCalibration(dataFile);
             PrintTimeShift(dataFile);
+            PrintScans(dataFile);
+            PrintFrames(dataFile);
             return 0;
         }
 
@@ -78,6 +82,71 @@ namespace AgilentMassSpectrometryExample
             }
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Time shift model: {0} over {1} to {2} min, coefficients {3}",
                 model.ModelType, minimum, maximum, string.Join(", ", coefficients)));
+        }
+
+        private static void PrintScans(string dataFile)
+        {
+            if (!BdaMsFileAccess.FileIsAMassHunterFile(dataFile))
+            {
+                return;
+            }
+            IMsScanInfoAccess scanAccess = BdaMsFileAccess.GetMsScanInfoAccessor(dataFile);
+            scanAccess.ReadFiles();
+            IMsScanInfoCollection scans = scanAccess.ScanInfoCollection;
+            Console.WriteLine(string.Format("Scans: {0} (IMS frames: {1}, acquisition complete: {2})",
+                scans.Count, scanAccess.HasImsFrames, scanAccess.AcquisitionIsComplete));
+            foreach (KeyValuePair<int, IMsScanInfo> scan in scans)
+            {
+                IMsScanInfo info = scan.Value;
+                // A drift bin scan (IMS) knows its base peak's flight time bin only.
+                string basePeak = info.IsFrameScan ? "flight time bin " + info.BaseMsBin : "m/z " + info.BasePeakMz.ToString(CultureInfo.InvariantCulture);
+                string driftBin = !scanAccess.HasImsFrames ? string.Empty : info.IsFrameScan ? ", drift bin " + info.DriftBin : ", frame total";
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  scan {0}: id {1}, {2} min{3}, TIC {4}, base peak {5}",
+                    scan.Key, info.ScanId, info.AcqTime, driftBin, info.Tic, basePeak));
+            }
+            if (!scanAccess.HasImsFrames)
+            {
+                return;
+            }
+            // The file's unit converter is built from its frame methods.
+            double mz = 44;
+            scanAccess.FileUnitConverter.Convert(MidacUnits.FlightTimeBinIndex, MidacUnits.MassToCharge, ref mz);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Flight time bin 44 is m/z {0}", mz));
+        }
+
+        private static void PrintFrames(string dataFile)
+        {
+            if (!BdaMsFileAccess.FileIsAMassHunterImsFile(dataFile))
+            {
+                return;
+            }
+            IBdaImsFileAccess imsAccess = BdaMsFileAccess.GetImsFileAccessor(dataFile);
+            IImsFileInfo fileInfo = imsAccess.FileInfo;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Frames: {0}, cycles {1}, drift gas {2}, flight time bins up to {3}",
+                fileInfo.NumFrames, fileInfo.NumCycles, fileInfo.DriftGas, fileInfo.MaxFlightTimeBin));
+            IIntRange frames = imsAccess.ExpandedFrameNumberRange(new DoubleRange(0.15, 0.25, MidacUnits.Minutes), true);
+            Console.WriteLine(string.Format("Frames from 0.15 to 0.25 min, whole cycles: {0} to {1}", frames.Min, frames.Max));
+            for (int frameNumber = 1; frameNumber <= fileInfo.NumFrames; frameNumber++)
+            {
+                IImsFrameInfo frame = imsAccess.FrameInfo(new List<int> { frameNumber }, AbundanceMeasure.Sum, false);
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  frame {0}: {1} min, TIC {2}, drift pressure {3} Torr, drift time up to {4} ms",
+                    frameNumber, frame.AcqTimeRange.Min, frame.Tic, frame.DriftPressure, frame.DriftTimeRange.Max));
+            }
+            int cycleFrames;
+            List<IImsFrameCycleInfo> cycles = imsAccess.FrameCycleInfo(null, null, out cycleFrames);
+            if (cycles == null)
+            {
+                Console.WriteLine("Frame cycles: none (no low and high fragmentation frame pairs)");
+            }
+            else
+            {
+                foreach (IImsFrameCycleInfo cycle in cycles)
+                {
+                    Console.WriteLine(string.Format("  cycle {0}: low fragmentation frame {1}, high fragmentation frame {2}",
+                        cycle.CycleNumber, cycle.LownlyFragFrameNumber, cycle.HighFragFrameNumber));
+                }
+            }
+            imsAccess.Close();
         }
     }
 }

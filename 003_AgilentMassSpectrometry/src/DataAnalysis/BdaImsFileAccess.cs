@@ -573,7 +573,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     // Take the cycle if either of its frames pass the filter
                     if (frameNumbers.Contains(frameNumber) || frameNumbers.Contains(secondFrame))
                     {
-                        ImsFrameCycleInfo cycleInfo = new ImsFrameCycleInfo();
+                        IImsFrameCycleInfo cycleInfo = new ImsFrameCycleInfo();
                         cycleInfo.CycleNumber = cycleNum;
                         if (whichCycle == MidacLib.FragmentationClass.LowFrag)
                         {
@@ -1206,9 +1206,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             }
             details.FragmentationOpMode = fragOpModes;
             details.FragmentorVoltageRange = null;
-            details.IonizationMode = ionMode;
-            details.IonPolarity = ionPolarity;
-            details.MsLevel = msLevel;
+            details.IonizationMode = (Ionization)ionMode;
+            details.IonPolarity = (Polarity)ionPolarity;
+            details.MsLevel = (MsLevel)msLevel;
             details.MsScanType = (MidacLib.MsScanType)msScanType;
             if (ext != null)
             {
@@ -1342,8 +1342,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             bool checkMzOfInterest = (appFilters & ApplicableFilters.MzOfInterest) > 0;
             FragmentationClass fragmentClass = dataFilters.FragmentationClass;
             FragmentationOpMode fragOpMode = dataFilters.FragmentationOpMode;
-            IonizationMode ionMode = dataFilters.IonizationMode;
-            IonPolarity ionPolarity = dataFilters.IonPolarity;
+            IonizationMode ionMode = (IonizationMode)dataFilters.IonizationMode;
+            IonPolarity ionPolarity = (IonPolarity)dataFilters.IonPolarity;
             IDoubleRange fragEnergyRange = dataFilters.FragmentationEnergyRange;
             IDoubleRange[] mzOfInterestRange = dataFilters.MzOfInterestRanges;
 
@@ -3357,7 +3357,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             returnSlice.FrameNumbers = frameArray;
             returnSlice.SetData(xArray, dataArray, null, null);
             // A clone goes into the cache, so the returned instance can be modified freely.
-            m_chromatogramSliceCache.Add(returnSlice.Clone());
+            m_chromatogramSliceCache.Add(((IIms2DSlice)returnSlice).Clone());
 
             NotifyAlgorithmProgress(ProgressStage.Working, finishedMessage, readingPhaseSpan + producingPhaseSpan, false);
             return returnSlice;
@@ -3957,7 +3957,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 returnSlice.SetData(xLoFrag, yLoFrag, xHiFrag, yHiFrag);
                 // A clone is cached, so changes the caller makes to the returned slice do not
                 // reach the cache.
-                m_chromatogramSliceCache.Add(returnSlice.Clone());
+                m_chromatogramSliceCache.Add(((IIms2DSlice)returnSlice).Clone());
 
                 NotifyAlgorithmProgress(ProgressStage.Working, finishedMessage, readingPhaseSpan + producingPhaseSpan, false);
                 return returnSlice;

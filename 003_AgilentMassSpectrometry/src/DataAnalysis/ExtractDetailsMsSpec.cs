@@ -195,12 +195,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             get
             {
-                return m_iBase.IonizationMode;
+                return (IonizationMode)m_iBase.IonizationMode;
             }
 
             set
             {
-                m_iBase.IonizationMode = value;
+                m_iBase.IonizationMode = (Ionization)value;
             }
         }
 
@@ -208,12 +208,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             get
             {
-                return m_iBase.IonPolarity;
+                return (IonPolarity)m_iBase.IonPolarity;
             }
 
             set
             {
-                m_iBase.IonPolarity = value;
+                m_iBase.IonPolarity = (Polarity)value;
             }
         }
 
@@ -273,12 +273,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             get
             {
-                return m_iBase.MsLevel;
+                return (MSLevel)m_iBase.MsLevel;
             }
 
             set
             {
-                m_iBase.MsLevel = value;
+                m_iBase.MsLevel = (MsLevel)value;
             }
         }
 
@@ -303,12 +303,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             get
             {
-                return m_iBase.MsStorageMode;
+                return (MSStorageMode)m_iBase.MsStorageMode;
             }
 
             set
             {
-                m_iBase.MsStorageMode = value;
+                m_iBase.MsStorageMode = (MsStorageMode)value;
             }
         }
 

@@ -13,6 +13,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         /// </summary>
         Unspecified = 0,
         Fixed = 1,
-        MultiSegment = 2
+        MultiSegment = 2,
+        Invalid = Unspecified
     }
 }

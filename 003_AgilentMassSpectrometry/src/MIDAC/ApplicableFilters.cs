@@ -31,6 +31,9 @@ namespace Agilent.MassSpectrometry.MIDAC
         MzExclusionRange = 4096,
         MzInclusionRange = 8192,
         MzOfInterest = 16384,
-        ScanSegmentRange = 32768
+        ScanSegmentRange = 32768,
+        NoFilter = Unspecified,
+        FragmentationMode = FragmentationOpMode,
+        FragmentationEnergyRange = FragmentationEnergy
     }
 }

@@ -74,7 +74,8 @@ namespace Agilent.MassSpectrometry.MIDAC
         DriftPressure,
         DriftField,
         DriftTemperature,
-        TrapPressure
+        TrapPressure,
+        None = Unspecified
     }
 
     [Flags]

@@ -9,6 +9,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
     internal class ImsFrameBinHeader : IImsFrameBinHeader
     {
         /// <summary>
+        /// FileType, checksum, FileVersion and FrameRecordOffset: 4 + 64 + 4 + 4 bytes.
+        /// </summary>
+        internal const int HEADER_SIZE = 76;
+
+        /// <summary>
         /// Constructor.
         /// </summary>
         public ImsFrameBinHeader()

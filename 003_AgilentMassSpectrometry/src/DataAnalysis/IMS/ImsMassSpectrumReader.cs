@@ -487,7 +487,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
                                 // Determine Y-storage data type (from scan format) - should just be one
                                 IMsSpectrumFmt specFormat = m_specFmts[frameBinRecord.FrameMethod.TfsProfileFmtId];
-                                if (specFormat.CompressionScheme != MsSpecCompression.RlzByte)
+                                if (specFormat.CompressionScheme != CompressionScheme.RlzByte)
                                 {
                                     throw new Exception("Only RlzByte compression supported for overview extraction from profile TFS");
                                 }
@@ -569,7 +569,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                             {
                                 // Determine Y-storage data type (from scan format) - should just be one
                                 IMsSpectrumFmt specFormat = m_specFmts[frameBinRecord.FrameMethod.TfsProfileFmtId];
-                                if (specFormat.CompressionScheme != MsSpecCompression.RlzByte)
+                                if (specFormat.CompressionScheme != CompressionScheme.RlzByte)
                                 {
                                     throw new Exception("Only RlzByte compression supported for overview extraction from profile TFS");
                                 }
@@ -662,7 +662,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             {
                 throw new System.Exception("profile spectrum format is null for a frame spectrum");
             }
-            if (msSpecFmt.CompressionScheme != MsSpecCompression.RlzByte)
+            if (msSpecFmt.CompressionScheme != CompressionScheme.RlzByte)
             {
                 throw new Exception("Only RlzByte compression is currently supported for frame spectra");
             }
