@@ -26,6 +26,7 @@ namespace AgilentMassSpectrometryExample
             PrintContents(dataFile);
             PrintCcsCalibration(dataFile);
             PrintTimeShift(dataFile);
+            PrintFileActions(dataFile);
             PrintScans(dataFile);
             PrintFrames(dataFile);
             return 0;
@@ -54,8 +55,10 @@ namespace AgilentMassSpectrometryExample
 
         private static void PrintCcsCalibration(string dataFile)
         {
-            IImsCcsInfoReader ccs = new ImsCcsInfoReader();
-            ccs.Read(dataFile);
+            IImsCcsCalIo ccs = new ImsCcsCalIo();
+            ccs.Initialize(dataFile);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Drift pressure factor: {0}{1}", ccs.PressureFactor,
+                ccs.FileOverrideExists(ImsCcsCalType.MultiFieldCal) ? " (set for this data file)" : string.Empty));
             if (!ccs.HasSingleFieldCcsInformation)
             {
                 Console.WriteLine("CCS calibration: none");
@@ -82,6 +85,17 @@ namespace AgilentMassSpectrometryExample
             }
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Time shift model: {0} over {1} to {2} min, coefficients {3}",
                 model.ModelType, minimum, maximum, string.Join(", ", coefficients)));
+        }
+
+        private static void PrintFileActions(string dataFile)
+        {
+            foreach (MsFileModificationActions action in new[] { MsFileModificationActions.RemoveBackups,
+                MsFileModificationActions.RestoreOriginal, MsFileModificationActions.RemoveProfile })
+            {
+                string message;
+                MsFileModificationReadiness readiness = MsFileActions.TestReadinessForAction(dataFile, action, out message);
+                Console.WriteLine("File action " + action + ": " + readiness + (message == null ? string.Empty : " (" + message + ")"));
+            }
         }
 
         private static void PrintScans(string dataFile)

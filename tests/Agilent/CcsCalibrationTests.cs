@@ -1,3 +1,4 @@
+using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.MIDAC;
 using Xunit;
 
@@ -21,6 +22,39 @@ namespace Tests.Agilent
             Assert.Equal(312.62, ccs, 2);
             Assert.Equal(20.0, reader.DriftTimeFromCcs(ccs, 500.0, 2), 9);
             Assert.True(double.IsNaN(reader.CcsFromDriftTime(20.0, 500.0, 0)));
+        }
+
+        [Fact]
+        public void WritesCalibrationThatReadsBackAndRemovesIt()
+        {
+            string dataFile = TestData.Copy("Sample.d");
+            IImsCcsCalIo calIo = new ImsCcsCalIo();
+            calIo.Initialize(dataFile);
+            calIo.WriteFileOverrideSingleFieldCcsCoefficients(2.5, 0.25, "He", 4.0026);
+
+            IImsCcsInfoReader reader = new ImsCcsInfoReader();
+            reader.Read(dataFile);
+            Assert.Equal(2.5, reader.TFix);
+            Assert.Equal(0.25, reader.Beta);
+            Assert.Equal(4.0026, reader.DriftGasMass);
+
+            // The pressure factor goes to every IMS data folder of the list; the others are named.
+            string nonIms = TestData.Copy("NonIms.d");
+            MSDAApplicationException error = Assert.Throws<MSDAApplicationException>(
+                () => calIo.WriteMultiFileOverridePressureFactor(1.25, new[] { dataFile, nonIms }));
+            Assert.Contains(nonIms, error.Message);
+            IImsCcsCalIo readBack = new ImsCcsCalIo();
+            readBack.Initialize(dataFile);
+            Assert.Equal(1.25, readBack.PressureFactor);
+            Assert.True(readBack.FileOverrideExists(ImsCcsCalType.SingleFieldCal));
+
+            // Removing the coefficients keeps the file for its pressure factor.
+            readBack.RemoveOverrideCalibration(ImsCcsCalType.SingleFieldCal);
+            Assert.False(readBack.FileOverrideExists(ImsCcsCalType.SingleFieldCal));
+            Assert.True(readBack.FileOverrideExists(ImsCcsCalType.MultiFieldCal));
+            reader = new ImsCcsInfoReader();
+            reader.Read(dataFile);
+            Assert.False(reader.HasSingleFieldCcsInformation);
         }
     }
 }

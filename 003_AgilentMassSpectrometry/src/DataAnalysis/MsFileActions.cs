@@ -548,7 +548,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
                 // For IMS data both the frame file and the method file must have a matching
                 // backup, or the restore is refused as NotPrepared.
-                parms.ImsFrameBinFileName = MatchingBackupFileName(info, parms.MsScanBinFileName, "ImsFrame", "bin", earliestAllowedTime, out othersExist);
+                parms.ImsFrameBinFileName = MatchingBackupFileName(info, parms.MsScanBinFileName, "IMSFrame", "bin", earliestAllowedTime, out othersExist);
                 if (string.IsNullOrEmpty(parms.ImsFrameBinFileName))
                 {
                     string specificMsg = string.Format("No ImsFrame.bin file matches timestamp of {0}", parms.MsScanBinFileName);
@@ -558,7 +558,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     return;
                 }
 
-                parms.ImsFrameMethXmlFileName = MatchingBackupFileName(info, parms.MsScanBinFileName, "ImsFrameMeth", "xml", earliestDefMassCalFileTime, out othersExist);
+                parms.ImsFrameMethXmlFileName = MatchingBackupFileName(info, parms.MsScanBinFileName, "IMSFrameMeth", "xml", earliestDefMassCalFileTime, out othersExist);
                 if (string.IsNullOrEmpty(parms.ImsFrameMethXmlFileName))
                 {
                     string specificMsg = string.Format("No ImsFrame.bin file matches timestamp of {0}", parms.MsScanBinFileName);

@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using Agilent.MassSpectrometry.DataAnalysis;
+using Xunit;
+
+namespace Tests.Agilent
+{
+    public class FileActionTests
+    {
+        [Fact]
+        public void RestoresTheOriginalFilesFromTheirBackups()
+        {
+            string dataFile = TestData.Copy("Sample.d");
+            string acqData = Path.Combine(dataFile, "AcqData");
+            string message;
+            Assert.Equal(MsFileModificationReadiness.NoActionNeeded,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RestoreOriginal, out message));
+
+            // The originals move to X[n].ext, and changed files take their place, as a rewrite leaves them.
+            DateTime saved = DateTime.Now.AddMinutes(-10);
+            File.SetLastWriteTime(Path.Combine(acqData, "DefaultMassCal.xml"), saved.AddMinutes(-1));
+            foreach (string name in new[] { "MSScan.bin", "MSProfile.bin", "IMSFrame.bin", "IMSFrameMeth.xml" })
+            {
+                string backup = MsFileActions.GetNewAcqDataTempFilePath(dataFile, name);
+                Assert.Equal(Path.GetFileNameWithoutExtension(name) + "[1]" + Path.GetExtension(name), Path.GetFileName(backup));
+                File.Move(Path.Combine(acqData, name), backup);
+                File.SetLastWriteTime(backup, saved);
+                File.WriteAllText(Path.Combine(acqData, name), "changed");
+            }
+            Assert.Equal("MSScan[2].bin", Path.GetFileName(MsFileActions.GetNewAcqDataTempFilePath(dataFile, "MSScan.bin")));
+            Assert.Equal(MsFileModificationReadiness.ReadyForAction,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RestoreOriginal, out message));
+
+            IFileActionLogWriter log = MsFileActions.GetLogWriter(dataFile, "actions.log");
+            log.BeginAppending();
+            Assert.True(MsFileActions.RestoreOriginalFiles(dataFile, log));
+            log.CloseLogFile();
+            Assert.Contains("Operation succeeded", File.ReadAllText(Path.Combine(acqData, "actions.log")));
+            Assert.Empty(Directory.GetFiles(acqData, "*[*"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(TestData.Get("Sample.d"), "AcqData", "MSScan.bin")),
+                File.ReadAllBytes(Path.Combine(acqData, "MSScan.bin")));
+            Assert.Equal(4, BdaMsFileAccess.GetImsFileAccessor(dataFile).FileInfo.NumFrames);
+        }
+
+        [Fact]
+        public void RemovesBackupsAndRefusesWhatItCannotDo()
+        {
+            string dataFile = TestData.Copy("NonIms.d");
+            string acqData = Path.Combine(dataFile, "AcqData");
+            string message;
+            Assert.Equal(MsFileModificationReadiness.NoActionNeeded,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveBackups, out message));
+            File.Copy(Path.Combine(acqData, "MSScan.bin"), Path.Combine(acqData, "MSScan[1].bin"));
+            File.Copy(Path.Combine(acqData, "MSScan.bin"), Path.Combine(acqData, "MSPeak[3].bin"));
+            Assert.Equal(MsFileModificationReadiness.ReadyForAction,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveBackups, out message));
+            Assert.True(MsFileActions.RemoveBackupFiles(dataFile, null));
+            Assert.Empty(Directory.GetFiles(acqData, "*[*"));
+            Assert.True(File.Exists(Path.Combine(acqData, "MSScan.bin")));
+
+            // Profile spectra are not removed from IMS data, nor from a folder without peak spectra.
+            Assert.Equal(MsFileModificationReadiness.NotPrepared,
+                MsFileActions.TestReadinessForAction(TestData.Get("Sample.d"), MsFileModificationActions.RemoveProfile, out message));
+            Assert.Contains("IMS", message);
+            File.WriteAllText(Path.Combine(acqData, "MSProfile.bin"), "");
+            Assert.Equal(MsFileModificationReadiness.NotPrepared,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveProfile, out message));
+
+            // Only a folder named .d with all its required files is taken.
+            File.Delete(Path.Combine(acqData, "MSScan.xsd"));
+            Assert.Equal(MsFileModificationReadiness.NotPrepared,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveBackups, out message));
+            Assert.Contains("MSScan.xsd", message);
+            Assert.False(MsFileActions.RemoveBackupFiles(TestData.NewFolder(), null));
+        }
+    }
+}
