@@ -25,7 +25,7 @@ namespace Tests.Agilent
             Assert.False(total.IsFrameScan);
             Assert.Equal(0.2, total.AcqTime, 12);
             Assert.Equal(670, total.Tic);
-            Assert.Equal(100, total.BasePeakMz, 9);
+            Assert.Equal(109.914256, total.BasePeakMz, 9);
             IMsScanInfo drift = scans[6];
             Assert.True(drift.IsFrameScan);
             Assert.Equal(3, drift.DriftBin);
@@ -33,10 +33,11 @@ namespace Tests.Agilent
             Assert.Equal(340, drift.Tic);
             Assert.Equal(44, drift.BaseMsBin);
 
-            // Flight time bin 44 is 44 * 0.5 = 22 ns; sqrt(m/z) = 0.5 * (22 - 2) = 10.
+            // Flight time bin 44 is 44 * 0.5 = 22 ns; the traditional step gives sqrt(m/z) = 0.5 * (22 - 2)
+            // = 10, the polynomial step adds 0.001 * 22^2 = 0.484: m/z = 10.484^2.
             double value = 44;
             Assert.True(ims.FileUnitConverter.Convert(MidacUnits.FlightTimeBinIndex, MidacUnits.MassToCharge, ref value));
-            Assert.Equal(100, value, 9);
+            Assert.Equal(109.914256, value, 9);
             Assert.True(ims.FileUnitConverter.Convert(MidacUnits.MassToCharge, MidacUnits.FlightTimeBinIndex, ref value));
             Assert.Equal(44, value, 9);
 
