@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using MsLib.Data;
@@ -8,27 +9,34 @@ namespace Tests.Search
     /// <summary>Steps 1-4 on tests/data/search: test.fasta (3 proteins, AGGLMCAR in two) and test.apar.</summary>
     public class DigestionTests
     {
-        // Runs the first steps as the launcher does, with two chunks and two ranges of peptides.
-        private static string Steps(int steps)
+        /// <summary>The six arguments a launcher passes first, then the program's own.</summary>
+        internal static string[] Args(string folder, string name, params string[] args)
+        {
+            return new[] {folder, name, "Test", "1", "1", Process.GetCurrentProcess().Id.ToString()}.Concat(args).ToArray();
+        }
+
+        // Runs the first steps through the programs as the launcher does, with two chunks and two
+        // ranges of peptides.
+        internal static string Steps(int steps)
         {
             string folder = TestData.NewFolder();
             Parameters.WriteSearchCopy(TestData.Get("search/test.apar"), folder, 2);
             for (int chunk = 0; chunk < 2 && steps >= 1; chunk++)
             {
-                ProteinSet.DigestImpl(chunk, folder);
+                MqDigest.Program.Main(Args(folder, "digest" + chunk, chunk.ToString(), folder));
             }
             if (steps >= 2)
             {
-                DigestionUtil.MergeFilesPeptide(folder, DigestionUtil.PeptideTmp, DigestionUtil.PeptideFile, 2);
+                MqJoinTmpPeptideFiles.Program.Main(Args(folder, "join", folder, DigestionUtil.PeptideTmp, DigestionUtil.PeptideFile, "2"));
             }
             if (steps >= 3)
             {
-                DigestionUtil.ApplyVariableModificationsImpl(folder, 0, 4, 0, true);
-                DigestionUtil.ApplyVariableModificationsImpl(folder, 4, 7, 1, true);
+                MqModifyPeptides.Program.Main(Args(folder, "modify0", folder, "0", "4", "0", "true"));
+                MqModifyPeptides.Program.Main(Args(folder, "modify1", folder, "4", "7", "1", "true"));
             }
             if (steps >= 4)
             {
-                DigestionUtil.MergeFilesModPep(folder, DigestionUtil.ModPepTmp, DigestionUtil.ModPepFile, 2);
+                MqJoinTmpModPeptideFiles.Program.Main(Args(folder, "joinMod", folder, DigestionUtil.ModPepTmp, DigestionUtil.ModPepFile, "2"));
             }
             return folder;
         }
