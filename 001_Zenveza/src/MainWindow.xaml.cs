@@ -254,7 +254,7 @@ namespace Zenveza
             ProgressBar.Visibility = Visibility.Visible;
 
             //start
-            var thread = new Thread(DoWork);
+            var thread = workThread = new Thread(DoWork);
             thread.Start();
         }
 
@@ -305,6 +305,17 @@ namespace Zenveza
         {
             FixedFolderTextBox.IsEnabled = FixedFolderCheckBox.IsChecked ?? false;
             SelectFixedFolderButton.IsEnabled = FixedFolderCheckBox.IsChecked ?? false;
+        }
+
+        private void SelectFixedFolderButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            using (var dlg = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    FixedFolderTextBox.Text = dlg.SelectedPath;
+                }
+            }
         }
 
         private void SelectAparButton_OnClick(object sender, RoutedEventArgs e)

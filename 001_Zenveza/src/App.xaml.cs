@@ -1,0 +1,6 @@
+namespace Zenveza
+{
+    public partial class App
+    {
+    }
+}
