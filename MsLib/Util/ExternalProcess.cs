@@ -20,39 +20,37 @@ namespace Utils.Util
         {
             string folder = args[0], name = args[1], title = args[2] + " " + args[3] + "/" + args[4];
             int launcher = int.Parse(args[5]);
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    Thread.Sleep(1000);
-                    try
-                    {
-                        Process.GetProcessById(launcher).Dispose();
-                    }
-                    catch (ArgumentException)
-                    {
-                        Environment.Exit(2);
-                    }
-                }
-            }) {IsBackground = true}.Start();
             Stopwatch watch = Stopwatch.StartNew();
-            if (debug)
-            {
-                Function(args);
-            }
-            else
+            using (new Timer(state =>
             {
                 try
                 {
+                    Process.GetProcessById(launcher).Dispose();
+                }
+                catch (ArgumentException)
+                {
+                    Environment.Exit(2);
+                }
+            }, null, 1000, 1000))
+            {
+                if (debug)
+                {
                     Function(args);
                 }
-                catch (Exception e)
+                else
                 {
-                    string message = title + " failed: " + e.Message;
-                    Console.Error.WriteLine(message);
-                    File.WriteAllText(Path.Combine(folder, name + ".error"), message);
-                    Environment.ExitCode = 1;
-                    return;
+                    try
+                    {
+                        Function(args);
+                    }
+                    catch (Exception e)
+                    {
+                        string message = title + " failed: " + e.Message;
+                        Console.Error.WriteLine(message);
+                        File.WriteAllText(Path.Combine(folder, name + ".error"), message);
+                        Environment.ExitCode = 1;
+                        return;
+                    }
                 }
             }
             File.WriteAllText(Path.Combine(folder, name + ".finished"), title + " finished in " + watch.Elapsed.TotalSeconds.ToString("F1") + " s");
