@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Agilent.MassSpectrometry;
 using Agilent.MassSpectrometry.DataAnalysis;
+using Agilent.MassSpectrometry.DataAnalysis.IMS;
 using Agilent.MassSpectrometry.MIDAC;
 
 namespace AgilentMassSpectrometryExample
@@ -29,6 +30,7 @@ namespace AgilentMassSpectrometryExample
             PrintFileActions(dataFile);
             PrintScans(dataFile);
             PrintFrames(dataFile);
+            PrintSpectraAndSlices(dataFile);
             return 0;
         }
 
@@ -161,6 +163,107 @@ namespace AgilentMassSpectrometryExample
                 }
             }
             imsAccess.Close();
+        }
+
+        private static void PrintSpectraAndSlices(string dataFile)
+        {
+            if (!BdaMsFileAccess.FileIsAMassHunterImsFile(dataFile))
+            {
+                return;
+            }
+            IBdaImsFileAccess imsAccess = BdaMsFileAccess.GetImsFileAccessor(dataFile);
+            IImsUnitConverter converter = imsAccess.FileInfo.FileUnitConverter;
+            IIms4DSlice slices = imsAccess.FourDSlice;
+            int[] histogram = null;
+
+            // Frame 1's m/z by drift time slice holds one spectrum per drift bin; FrameData builds
+            // the frame again from them, as an acquisition stores it, and finds its peaks.
+            IMsScanInfoAccessInternal scanAccess = (IMsScanInfoAccessInternal)BdaMsFileAccess.GetMsScanInfoAccessor(dataFile);
+            scanAccess.ReadFiles();
+            IImsFrameMethod method = scanAccess.FrameBinData[scanAccess.FrameBinData.FrameIdFromFrameNumber(1)].FrameMethod;
+            FrameData frame = new FrameData(true);
+            frame.FrameMethod = method;
+            frame.FrameId = 1;
+            IDoubleRange frameTime = imsAccess.FrameInfo(new List<int> { 1 }, AbundanceMeasure.Sum, false).AcqTimeRange;
+            IIms3DSlice mzByDrift = slices.Get3DSlice(ImsDimension.DriftTime, ImsDimension.Mass, frameTime, AbundanceMeasure.Sum, null, ref histogram);
+            bool printed = false;
+            for (int driftBin = 0; driftBin < mzByDrift.XBinCount; driftBin++)
+            {
+                IRlzArrayIterator spectrum = mzByDrift.SpecIterator(driftBin);
+                if (spectrum == null)
+                {
+                    continue;
+                }
+                int[] abundances = new int[method.MaxMsBin - method.MinMsBin + 1];
+                List<string> points = new List<string>();
+                int bin, abundance;
+                spectrum.Reset();
+                while (spectrum.Next(out bin, out abundance))
+                {
+                    abundances[bin - method.MinMsBin] = abundance;
+                    double mz = bin;
+                    converter.Convert(MidacUnits.FlightTimeBinIndex, MidacUnits.MassToCharge, ref mz);
+                    points.Add(string.Format(CultureInfo.InvariantCulture, "{0:0.####} {1}", mz, abundance));
+                }
+                frame.AddSpectrum((short)driftBin, abundances);
+                if (!printed)
+                {
+                    Console.WriteLine("Spectrum of frame 1, drift bin " + driftBin + " (m/z abundance): " + string.Join(", ", points));
+                    printed = true;
+                }
+            }
+            int nextScanId = 1;
+            ITofCal calibration = scanAccess.FrameTofMassCalInfo(1).DefaultTofCal;
+            frame.FinalizeForStorage(true, ref nextScanId, -1, calibration);
+            double[] peakTimes = (double[])frame.CentroidTfsSpecArrays[0];
+            float[] peakHeights = (float[])frame.CentroidTfsSpecArrays[1];
+            List<string> peaks = new List<string>();
+            for (int i = 0; i < peakTimes.Length; i++)
+            {
+                peaks.Add(string.Format(CultureInfo.InvariantCulture, "{0} ns (m/z {1:0.####}) {2}", peakTimes[i], calibration.TimeToMass(peakTimes[i]), peakHeights[i]));
+            }
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Frame 1 built again with FrameData: {0} drift spectra, TIC {1}, peaks {2}",
+                frame.FrameSpectrumCount, frame.TfsScanRecord.Tic, string.Join(", ", peaks)));
+
+            // Drift time by retention time, all m/z: one row per frame.
+            IIms3DSlice driftByTime = slices.Get3DSlice(ImsDimension.AcqTime, ImsDimension.DriftTime, null, AbundanceMeasure.Sum, null, ref histogram);
+            Console.WriteLine("Drift time by retention time slice:");
+            for (int frameIndex = 0; frameIndex < driftByTime.XBinCount; frameIndex++)
+            {
+                List<string> driftBins = new List<string>();
+                IRlzArrayIterator row = driftByTime.SpecIterator(frameIndex);
+                int driftBin, abundance;
+                row.Reset();
+                while (row.Next(out driftBin, out abundance))
+                {
+                    driftBins.Add("drift bin " + driftBin + " " + abundance);
+                }
+                Console.WriteLine("  frame " + (frameIndex + 1) + ": " + string.Join(", ", driftBins));
+            }
+
+            IIms2DSlice chromatogram = slices.Get2DSlice(imsAccess.FileInfo.AcqTimeRange, null, null, InstrumentCurveType.None, AbundanceMeasure.Sum, null, ref histogram);
+            Console.WriteLine("Chromatogram (total ion current): low fragmentation " + Points(chromatogram.XArray, chromatogram.YArray, converter)
+                + (chromatogram.XArrayHighFrag == null ? string.Empty : "; high fragmentation " + Points(chromatogram.XArrayHighFrag, chromatogram.YArrayHighFrag, converter)));
+
+            IMidacMsDetails details = (IMidacMsDetails)imsAccess.TfsSpecDetails(new[] { 1, 2 }, AbundanceMeasure.Sum);
+            imsAccess.FillExtractDetails(new[] { 1, 2 }, 2, 3, converter, AbundanceMeasure.Sum, AbundanceMeasure.Sum, ref details);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Details of frames 1 and 2, drift bins 2 to 3: {0} spectra, drift time {1} to {2} ms, {3} to {4} min, fragmentation energy {5} to {6} V",
+                ((IExtractDetailsMsSpec)details).NumCombinedSpectra, details.DriftTimeRanges[0].Min, details.DriftTimeRanges[0].Max,
+                details.AcqTimeRanges[0].Min, details.AcqTimeRanges[0].Max, details.FragmentationEnergyRange.Min, details.FragmentationEnergyRange.Max));
+            imsAccess.Close();
+        }
+
+        /// <summary>Chromatogram points, frame numbers shown as minutes.</summary>
+        private static string Points(double[] frames, float[] abundances, IImsUnitConverter converter)
+        {
+            List<string> points = new List<string>();
+            for (int i = 0; i < frames.Length; i++)
+            {
+                double minutes = frames[i];
+                converter.Convert(MidacUnits.FrameNumber, MidacUnits.Minutes, ref minutes);
+                points.Add(string.Format(CultureInfo.InvariantCulture, "{0} min {1}", minutes, abundances[i]));
+            }
+            return string.Join(", ", points);
         }
     }
 }

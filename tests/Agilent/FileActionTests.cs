@@ -43,6 +43,36 @@ namespace Tests.Agilent
         }
 
         [Fact]
+        public void RemovesProfileSpectraAndRestoresThem()
+        {
+            string dataFile = TestData.Copy("NonIms.d");
+            string acqData = Path.Combine(dataFile, "AcqData");
+            byte[] scans = File.ReadAllBytes(Path.Combine(acqData, "MSScan.bin"));
+            string message;
+            Assert.Equal(MsFileModificationReadiness.ReadyForAction,
+                MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveProfile, out message));
+            Assert.True(MsFileActions.RemoveProfileSpectra(dataFile, null));
+
+            // MSScan.bin keeps the peak spectra only; it and MSProfile.bin are kept as backups.
+            Assert.False(File.Exists(Path.Combine(acqData, "MSProfile.bin")));
+            Assert.Equal(scans, File.ReadAllBytes(Path.Combine(acqData, "MSScan[1].bin")));
+            Assert.True(File.Exists(Path.Combine(acqData, "MSProfile[1].bin")));
+            IMsScanInfoAccess access = BdaMsFileAccess.GetMsScanInfoAccessor(dataFile);
+            access.ReadFiles();
+            Assert.Equal(3, access.ScanInfoCollection.Count);
+            foreach (IMsScanInfo scan in access.ScanInfoCollection.Values)
+            {
+                Assert.Null(scan.ProfileSpectrumAccess);
+                Assert.Equal(12 * (scan.ScanId - 1), scan.PeakSpectrumAccess.ByteOffset);
+            }
+
+            Assert.True(MsFileActions.RestoreOriginalFiles(dataFile, null));
+            Assert.Equal(scans, File.ReadAllBytes(Path.Combine(acqData, "MSScan.bin")));
+            Assert.True(File.Exists(Path.Combine(acqData, "MSProfile.bin")));
+            Assert.Empty(Directory.GetFiles(acqData, "*[*"));
+        }
+
+        [Fact]
         public void RemovesBackupsAndRefusesWhatItCannotDo()
         {
             string dataFile = TestData.Copy("NonIms.d");
@@ -62,7 +92,7 @@ namespace Tests.Agilent
             Assert.Equal(MsFileModificationReadiness.NotPrepared,
                 MsFileActions.TestReadinessForAction(TestData.Get("Sample.d"), MsFileModificationActions.RemoveProfile, out message));
             Assert.Contains("IMS", message);
-            File.WriteAllText(Path.Combine(acqData, "MSProfile.bin"), "");
+            File.Delete(Path.Combine(acqData, "MSPeak.bin"));
             Assert.Equal(MsFileModificationReadiness.NotPrepared,
                 MsFileActions.TestReadinessForAction(dataFile, MsFileModificationActions.RemoveProfile, out message));
 
