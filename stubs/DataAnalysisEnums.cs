@@ -132,7 +132,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         PeakMZandIntensityData = 3,
         PeakOnly = 3,
         PeakStore = 3,
-        SpmlList = 3
+        SpmlList = 3,
+        FullScanSegmented = 4
     }
 
     public enum FileType

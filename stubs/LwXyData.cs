@@ -1,8 +1,13 @@
-// Stand-in for the vendor's lightweight x/y data interface: the library only names it as a base
-// of its spectrum and chromatogram interfaces, and calls none of its members.
+// Stand-in for the vendor's lightweight data interfaces: x/y data, named only as a base of the
+// library's spectrum and chromatogram interfaces, and a chromatogram peak, named only in
+// IBDAPeakSpectrumParameters; the library calls none of their members.
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     public interface ILwXyData
+    {
+    }
+
+    public interface ILwChromPeak
     {
     }
 }

@@ -9,3 +9,6 @@ namespace Agilent.MassSpectrometry.MSData { }
 namespace Agilent.MassSpectrometry.DataAccess.ImsScanBinary { }
 namespace Agilent.MassSpectrometry.FileIO.MIDAC { }
 namespace Agilent.MassSpectrometry.DataAnalysis.Internal { }
+namespace Agilent.TofMSTools.SampleInformation { }
+namespace Agilent.MassSpectrometry.DataAnalysis.MSD { }
+namespace MIDAC { }

@@ -74,7 +74,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 BdaRegressionTest.LogParameters(writer, srcFilePath, originalFilter, excludeRanges);
                 BdaRegressionTest.LogResults(writer, chrom);
 
-                bool seg = chrom.MSStorageMode == MSStorageType.FullScanSegmented;
+                bool seg = chrom.MSStorageMode == MSStorageMode.FullScanSegmented;
                 bool pmrm = chrom.IsPrimaryMrm;
             }
             finally

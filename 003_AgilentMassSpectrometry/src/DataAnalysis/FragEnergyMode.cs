@@ -14,6 +14,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         Unspecified = 0,
         Fixed = 1,
         MultiSegment = 2,
-        Invalid = Unspecified
+        Invalid = Unspecified,
+        Uninitialized = Unspecified
     }
 }

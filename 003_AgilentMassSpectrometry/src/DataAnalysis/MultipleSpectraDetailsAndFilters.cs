@@ -72,19 +72,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     }
     IonizationMode IExtractDetailsMsChrom.IonizationMode
     {
-      get { return m_iBase.IonizationMode; }
-      set { m_iBase.IonizationMode = value; }
+      get { return (IonizationMode)m_iBase.IonizationMode; }
+      set { m_iBase.IonizationMode = (MIDAC.Ionization)value; }
     }
     IonPolarity IExtractDetailsMsChrom.IonPolarity
     {
-      get { return m_iBase.IonPolarity; }
-      set { m_iBase.IonPolarity = value; }
+      get { return (IonPolarity)m_iBase.IonPolarity; }
+      set { m_iBase.IonPolarity = (MIDAC.Polarity)value; }
 
     }
     MSLevel IExtractDetailsMsChrom.MsLevel
     {
-      get { return m_iBase.MsLevel; }
-      set { m_iBase.MsLevel = value; }
+      get { return (MSLevel)m_iBase.MsLevel; }
+      set { m_iBase.MsLevel = (MIDAC.MsLevel)value; }
     }
     /// <summary>
     /// Converts between the DataAnalysis and MIDAC scan-type enums by their underlying numeric
@@ -97,8 +97,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     }
     MSStorageMode IExtractDetailsMsChrom.MsStorageMode
     {
-      get { return m_iBase.MsStorageMode; }
-      set { m_iBase.MsStorageMode = value; }
+      get { return (MSStorageMode)m_iBase.MsStorageMode; }
+      set { m_iBase.MsStorageMode = (MIDAC.MsStorageMode)value; }
     }
 
     // MIDAC.IMidacMsDetailsChrom functions

@@ -57,14 +57,14 @@ namespace Agilent.MassSpectrometry.MIDAC {
             IDoubleRange[] IMidacMsFiltersSpec.MzOfInterestRanges { get { return m_iBase.MzOfInterestRanges; } set { m_iBase.MzOfInterestRanges = value; } }
 
             DataAnalysis.IExtractFiltersMsSpec DataAnalysis.IExtractFiltersMsSpec.Clone() { return m_iBase.Clone() as DataAnalysis.IExtractFiltersMsSpec; }
-            Agilent.MassSpectrometry.DataAnalysis.IonizationMode DataAnalysis.IExtractFiltersMsSpec.IonizationMode { get { return m_iBase.IonizationMode; } set { m_iBase.IonizationMode = value; } }
-            Agilent.MassSpectrometry.DataAnalysis.IonPolarity DataAnalysis.IExtractFiltersMsSpec.IonPolarity { get { return m_iBase.IonPolarity; } set { m_iBase.IonPolarity = value; } }
-            Agilent.MassSpectrometry.DataAnalysis.MSLevel DataAnalysis.IExtractFiltersMsSpec.MsLevel { get { return m_iBase.MsLevel; } set { m_iBase.MsLevel = value; } }
+            Agilent.MassSpectrometry.DataAnalysis.IonizationMode DataAnalysis.IExtractFiltersMsSpec.IonizationMode { get { return (Agilent.MassSpectrometry.DataAnalysis.IonizationMode)m_iBase.IonizationMode; } set { m_iBase.IonizationMode = (Ionization)value; } }
+            Agilent.MassSpectrometry.DataAnalysis.IonPolarity DataAnalysis.IExtractFiltersMsSpec.IonPolarity { get { return (Agilent.MassSpectrometry.DataAnalysis.IonPolarity)m_iBase.IonPolarity; } set { m_iBase.IonPolarity = (Polarity)value; } }
+            Agilent.MassSpectrometry.DataAnalysis.MSLevel DataAnalysis.IExtractFiltersMsSpec.MsLevel { get { return (Agilent.MassSpectrometry.DataAnalysis.MSLevel)m_iBase.MsLevel; } set { m_iBase.MsLevel = (MsLevel)value; } }
             /// <summary>
             /// The enum is cast by number both ways, so the two MSScanType enums must keep the same
             /// numeric values or scan types will map to the wrong member.
             /// </summary>
             Agilent.MassSpectrometry.DataAnalysis.MSScanType DataAnalysis.IExtractFiltersMsSpec.MsScanType { get { return (Agilent.MassSpectrometry.DataAnalysis.MSScanType)m_iBase.MsScanType; } set { m_iBase.MsScanType = (MsScanType)value;} }
-            Agilent.MassSpectrometry.DataAnalysis.MSStorageMode DataAnalysis.IExtractFiltersMsSpec.MsStorageMode { get { return m_iBase.MsStorageMode; } set { m_iBase.MsStorageMode = value; } }
+            Agilent.MassSpectrometry.DataAnalysis.MSStorageMode DataAnalysis.IExtractFiltersMsSpec.MsStorageMode { get { return (Agilent.MassSpectrometry.DataAnalysis.MSStorageMode)m_iBase.MsStorageMode; } set { m_iBase.MsStorageMode = (MsStorageMode)value; } }
         }
 }

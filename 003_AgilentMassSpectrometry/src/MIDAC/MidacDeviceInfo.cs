@@ -36,7 +36,7 @@ namespace Agilent.MassSpectrometry.MIDAC
 
     public DevType DeviceType
     {
-      set { m_deviceType = value; }
+      set { m_deviceType = (DataAnalysis.DeviceType)value; }
     }
 
     #region IMidacDeviceInfo Members
@@ -58,7 +58,7 @@ namespace Agilent.MassSpectrometry.MIDAC
 
     DevType IMidacDeviceInfo.DeviceType
     {
-      get { return m_deviceType; }
+      get { return (DevType)m_deviceType; }
     }
     #endregion
 

@@ -22,7 +22,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         /// <summary>
         /// Key name and value differ (open versus create); lookups use the string value.
         /// </summary>
-        static public string CANT_OPEN_FRAMEBIN = "Err_CantCreateFrameBinFile";
+        public const string CANT_OPEN_FRAMEBIN = "Err_CantCreateFrameBinFile";
         static public string OUTPUT_FILE_NOT_OPEN = "Err_OutputFileNotOpen";
         static public string CANT_LOCK_FILE = "Err_CantGetFileLock";
         static public string BAD_FILE_TYPE = "Err_BadFileType";
