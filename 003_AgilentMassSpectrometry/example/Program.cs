@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using Agilent.MassSpectrometry;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.IMS;
@@ -15,9 +16,9 @@ namespace AgilentMassSpectrometryExample
     {
         private static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length < 1 || args.Length > 2)
             {
-                Console.Error.WriteLine("usage: AgilentMassSpectrometryExample <data folder .d>");
+                Console.Error.WriteLine("usage: AgilentMassSpectrometryExample <data folder .d> [<new data folder .d> to write a copy of IMS data into]");
                 return 2;
             }
             string dataFile = args[0];
@@ -31,6 +32,10 @@ namespace AgilentMassSpectrometryExample
             PrintScans(dataFile);
             PrintFrames(dataFile);
             PrintSpectraAndSlices(dataFile);
+            if (args.Length == 2 && BdaMsFileAccess.FileIsAMassHunterImsFile(dataFile))
+            {
+                WriteCopy(dataFile, args[1]);
+            }
             return 0;
         }
 
@@ -251,6 +256,100 @@ namespace AgilentMassSpectrometryExample
                 ((IExtractDetailsMsSpec)details).NumCombinedSpectra, details.DriftTimeRanges[0].Min, details.DriftTimeRanges[0].Max,
                 details.AcqTimeRanges[0].Min, details.AcqTimeRanges[0].Max, details.FragmentationEnergyRange.Min, details.FragmentationEnergyRange.Max));
             imsAccess.Close();
+        }
+
+        /// <summary>
+        /// Writes a copy of an IMS data folder with the library's writers: a new data folder, the
+        /// time segment of its frames, its mass calibration and each scan's profile spectrum (the
+        /// scan, frame and method files are copied as they are); then reads the copy back.
+        /// </summary>
+        private static void WriteCopy(string dataFile, string newFile)
+        {
+            IBdaMsWriteUtils writer = new BdaMsWriteUtils();
+            writer.CreateDataFile(newFile);
+            string acqData = Path.Combine(dataFile, "AcqData");
+            string newAcqData = Path.Combine(newFile, "AcqData");
+            foreach (string file in Directory.GetFiles(acqData))
+            {
+                if (Array.IndexOf(new[] { "MSTS.xml", "DefaultMassCal.xml", "MSProfile.bin" }, Path.GetFileName(file)) < 0)
+                {
+                    File.Copy(file, Path.Combine(newAcqData, Path.GetFileName(file)));
+                }
+            }
+            IMsScanInfoAccess scans = BdaMsFileAccess.GetMsScanInfoAccessor(dataFile);
+            scans.ReadFiles();
+            IBdaImsFileAccess original = BdaMsFileAccess.GetImsFileAccessor(dataFile);
+            IBdaTimeSegment segment = new BdaTimeSegment();
+            segment.ID = 1;
+            segment.EndTime = original.FileInfo.AcqTimeRange.Max;
+            segment.NumberOfScans = original.FileInfo.NumFrames;
+            segment.FixedCycleLength = scans.HasFixedCycleData;
+            IBdaTimeSegmentCollection segments = new BdaTimeSegmentCollection();
+            segments.TimeSegments = new[] { segment };
+            writer.WriteTimeSegmentFile(newFile, segments);
+            writer.WriteTofDefaultCalibration(Path.GetDirectoryName(typeof(BdaMsWriteUtils).Assembly.Location), newFile,
+                scans.FrameTofMassCalInfo(1).DefaultTofCal);
+
+            // The spectra go where the copied scan records point: in the order of the file, after
+            // the bytes that hold none. A stored spectrum is its first point's flight time and the
+            // time between points, then its abundances (RLZ).
+            List<IMsSpecAccessParams> spectra = new List<IMsSpecAccessParams>();
+            foreach (IMsScanInfo scan in scans.ScanInfoCollection.Values)
+            {
+                if (scan.ProfileSpectrumAccess != null)
+                {
+                    spectra.Add(scan.ProfileSpectrumAccess);
+                }
+            }
+            spectra.Sort((a, b) => a.ByteOffset.CompareTo(b.ByteOffset));
+            byte[] profileFile = File.ReadAllBytes(Path.Combine(acqData, "MSProfile.bin"));
+            using (BinaryWriter profile = new BinaryWriter(File.Create(Path.Combine(newAcqData, "MSProfile.bin"))))
+            {
+                foreach (IMsSpecAccessParams spectrum in spectra)
+                {
+                    profile.Write(new byte[spectrum.ByteOffset - profile.BaseStream.Length]);
+                    byte[] block = new byte[spectrum.ByteCount];
+                    Array.Copy(profileFile, spectrum.ByteOffset, block, 0, block.Length);
+                    double[] times = { BitConverter.ToDouble(block, 0), BitConverter.ToDouble(block, 8) };
+                    IRlzArrayIterator points = RlzUtilities.RlzIterator((int)(times[0] / times[1]), block, 16);
+                    int[] abundances = new int[points.FullLength()];
+                    int bin, abundance;
+                    while (points.Next(out bin, out abundance))
+                    {
+                        abundances[bin - points.FirstBin()] = abundance;
+                    }
+                    int byteCount, pointCount, uncompressedByteCount;
+                    writer.WriteProfileScanData(profile, new Array[] { times, abundances }, spectrum.SpecFmtReference,
+                        out byteCount, out pointCount, out uncompressedByteCount);
+                }
+            }
+            Console.WriteLine(string.Format("Copy written to {0}: {1} profile spectra, a time segment of {2} frames, the mass calibration",
+                newFile, spectra.Count, segment.NumberOfScans));
+
+            IBdaImsFileAccess copy = BdaMsFileAccess.GetImsFileAccessor(newFile);
+            double mz = 44;
+            copy.FileInfo.FileUnitConverter.Convert(MidacUnits.FlightTimeBinIndex, MidacUnits.MassToCharge, ref mz);
+            string copied = DriftBinSpectrum(copy, 2);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "Copy read back: flight time bin 44 is m/z {0}; drift bin 2 of all frames (bin abundance): {1} ({2} the original's)",
+                mz, copied, copied == DriftBinSpectrum(original, 2) ? "the same as" : "not"));
+            copy.Close();
+            original.Close();
+        }
+
+        /// <summary>The spectrum of a drift bin summed over all frames, as flight time bin and abundance pairs.</summary>
+        private static string DriftBinSpectrum(IBdaImsFileAccess access, int driftBin)
+        {
+            int[] histogram = null;
+            IIms3DSlice slice = access.FourDSlice.Get3DSlice(ImsDimension.DriftTime, ImsDimension.Mass, null, AbundanceMeasure.Sum, null, ref histogram);
+            IRlzArrayIterator spectrum = slice.SpecIterator(driftBin);
+            List<string> points = new List<string>();
+            int bin, abundance;
+            spectrum.Reset();
+            while (spectrum.Next(out bin, out abundance))
+            {
+                points.Add(bin + " " + abundance);
+            }
+            return string.Join(", ", points);
         }
 
         /// <summary>Chromatogram points, frame numbers shown as minutes.</summary>
