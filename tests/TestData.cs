@@ -23,16 +23,11 @@ namespace Tests
             return folder;
         }
 
-        /// <summary>Copies a data folder or file under a new temporary folder and returns the copy's path.</summary>
+        /// <summary>Copies a data folder under a new temporary folder and returns the copy's path.</summary>
         public static string Copy(string name)
         {
             string source = Get(name);
             string target = Path.Combine(NewFolder(), Path.GetFileName(source));
-            if (File.Exists(source))
-            {
-                File.Copy(source, target);
-                return target;
-            }
             foreach (string dir in Directory.GetDirectories(source, "*", SearchOption.AllDirectories))
             {
                 Directory.CreateDirectory(target + dir.Substring(source.Length));

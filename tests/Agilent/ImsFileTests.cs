@@ -47,14 +47,13 @@ namespace Tests.Agilent
         [Fact]
         public void RejectsFramesAndMethodsThatDoNotFit()
         {
-            // Frame 1's method id (the record's second field, after the 76-byte header) set to 9.
-            string dataFile = TestData.Copy("Sample.d");
-            using (FileStream frames = File.OpenWrite(Path.Combine(dataFile, "AcqData", "IMSFrame.bin")))
-            {
-                frames.Position = 76 + 2;
-                frames.Write(BitConverter.GetBytes((short)9), 0, 2);
-            }
+            // Frame 1's method id (the record's second field, after the header) set to 9.
+            string dataFile = WriteFrameField(2, 9);
             Assert.Contains("No IMS frame method for ID 9", Assert.Throws<Exception>(() => Open(dataFile)).Message);
+
+            // Frame 1's id (the record's first field) set to frame 2's.
+            dataFile = WriteFrameField(0, 2);
+            Assert.Contains("ImsFrame record ID 2 is not unique", Assert.Throws<IOException>(() => Open(dataFile)).Message);
 
             dataFile = TestData.Copy("Sample.d");
             string methods = Path.Combine(dataFile, "AcqData", "IMSFrameMeth.xml");
@@ -65,6 +64,17 @@ namespace Tests.Agilent
             dataFile = TestData.Copy("Sample.d");
             File.Delete(Path.Combine(dataFile, "AcqData", "DefaultMassCal.xml"));
             Assert.Contains("not a MassHunter IMS data file", Assert.Throws<Exception>(() => Open(dataFile)).Message);
+        }
+
+        private static string WriteFrameField(int offset, short value)
+        {
+            string dataFile = TestData.Copy("Sample.d");
+            using (FileStream frames = File.OpenWrite(Path.Combine(dataFile, "AcqData", "IMSFrame.bin")))
+            {
+                frames.Position = global::Agilent.MassSpectrometry.DataAnalysis.IMS.ImsFrameBinHeader.HEADER_SIZE + offset;
+                frames.Write(BitConverter.GetBytes(value), 0, 2);
+            }
+            return dataFile;
         }
 
         private static void Open(string dataFile)

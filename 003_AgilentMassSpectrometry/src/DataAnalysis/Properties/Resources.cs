@@ -26,7 +26,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         internal static string Err_CalibrationStep { get { return ResourceManager.GetString("Err_CalibrationStep", CultureInfo.CurrentUICulture); } }
         internal static string Err_MSLevelScanDoNotMatch { get { return ResourceManager.GetString("Err_MSLevelScanDoNotMatch", CultureInfo.CurrentUICulture); } }
         internal static string Err_MultipleCalibStep { get { return ResourceManager.GetString("Err_MultipleCalibStep", CultureInfo.CurrentUICulture); } }
-        internal static string InitFunctionNotCalled { get { return ResourceManager.GetString("InitFunctionNotCalled", CultureInfo.CurrentUICulture); } }
         internal static string InvalidAcqStatus { get { return ResourceManager.GetString("InvalidAcqStatus", CultureInfo.CurrentUICulture); } }
         internal static string InvalidBasePeakMassValue { get { return ResourceManager.GetString("InvalidBasePeakMassValue", CultureInfo.CurrentUICulture); } }
         internal static string InvalidContentsFile { get { return ResourceManager.GetString("InvalidContentsFile", CultureInfo.CurrentUICulture); } }
@@ -36,11 +35,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         internal static string InvalidSpectrumID { get { return ResourceManager.GetString("InvalidSpectrumID", CultureInfo.CurrentUICulture); } }
         internal static string NotImplementedColumnName { get { return ResourceManager.GetString("NotImplementedColumnName", CultureInfo.CurrentUICulture); } }
         internal static string NullDefaultCalibFileName { get { return ResourceManager.GetString("NullDefaultCalibFileName", CultureInfo.CurrentUICulture); } }
-        internal static string NullScanFileInfo { get { return ResourceManager.GetString("NullScanFileInfo", CultureInfo.CurrentUICulture); } }
-        internal static string RTValuesMustBeIncreasing { get { return ResourceManager.GetString("RTValuesMustBeIncreasing", CultureInfo.CurrentUICulture); } }
-        internal static string RTValuesNotUnique { get { return ResourceManager.GetString("RTValuesNotUnique", CultureInfo.CurrentUICulture); } }
-        internal static string ReadFuncNotCalled { get { return ResourceManager.GetString("ReadFuncNotCalled", CultureInfo.CurrentUICulture); } }
-        internal static string RowNotFound { get { return ResourceManager.GetString("RowNotFound", CultureInfo.CurrentUICulture); } }
         internal static string Unspecified_MSScanType { get { return ResourceManager.GetString("Unspecified_MSScanType", CultureInfo.CurrentUICulture); } }
         internal static string UnsupportedCalibFormula { get { return ResourceManager.GetString("UnsupportedCalibFormula", CultureInfo.CurrentUICulture); } }
     }
