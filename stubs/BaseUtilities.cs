@@ -2,7 +2,6 @@
 // available): file time stamps, resource strings, scan type to MS level, and the checks that raise
 // the library's user messages.
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -99,11 +98,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         public static void ThrowUserMessageError(Enum message, string argument)
         {
             throw new MSDAApplicationException(new UserMessage(ProgramModule.BaseDataAccess, message, argument));
-        }
-
-        public static void DumpTrace(Exception e)
-        {
-            Trace.WriteLine(e.ToString());
         }
     }
 }

@@ -2,7 +2,8 @@
 // Agilent.MassSpectrometry.DataAnalysis (the vendor's assembly is not available).
 // The numbers are this project's choice, made once: they are the values written to and read from
 // data files. Members that different files spell differently share one value; the enums that have a
-// MIDAC twin (DevType, Polarity, Ionization, MsLevel, MsScanType, MsStorageMode) keep its numbers.
+// MIDAC twin (DevType, Polarity, Ionization, MsLevel, MsScanType, MsStorageMode) keep its numbers,
+// but for IonizationMode.Mixed, which must stay apart from Unassigned (0, MIDAC's Mixed).
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     public enum AcqStatus
@@ -43,13 +44,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         None = 0,
         UnknownDevice = 0,
         UnknownType = 0,
-        Quadrupole = 2,
-        IonTrap = 3,
         TimeOfFlight = 4,
         Tof = 4,
         TandemQuadrupole = 5,
         QuadrupoleTimeOfFlight = 6,
-        QTOF = 6,
         TandemTof = 6,
         MassSelectiveDetector = 7,
         Dpa = 8
@@ -66,8 +64,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         Unspecified = 2,
         NA = 2,
         None = 2,
-        Mixed = 3,
-        Both = 3
+        Mixed = 3
     }
 
     [System.Flags]
@@ -79,7 +76,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         Invalid = 0,
         Mixed = 0x0001,
         MIXED = 0x0001,
-        Multimode = 0x0001,
         EI = 0x0002
     }
 
@@ -103,16 +99,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         UnknownCompress = 0,
         UnknownTarget = 0,
         Scan = 0x0001,
-        SIM = 0x0002,
-        ProductIon = 0x0200,
-        DataDependent = 0x2000,
-        All = 0x1F0F
+        ProductIon = 0x0200
     }
 
     public enum MSStorageMode
     {
         Unspecified = 0,
-        UndefinedSpectra = 0,
         UNKNOWN = 0,
         Invalid = 0,
         NoStore = 0,
@@ -121,15 +113,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         ProfileAndPeak = 1,
         DualStore = 1,
         ProfileSpectrum = 2,
-        ProfileData = 2,
         ProfileOnly = 2,
         ProfileStore = 2,
-        MsStorageMode_Profile = 2,
-        MsStorageMode_XSampling = 2,
         SpecRecord = 2,
         PeakDetectedSpectrum = 3,
         PeakCentroidSpectrum = 3,
-        PeakMZandIntensityData = 3,
         PeakOnly = 3,
         PeakStore = 3,
         SpmlList = 3,
@@ -139,7 +127,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     public enum FileType
     {
         Scans = 1,
-        MsScan = 1,
         MSScan = 1,
         MassCal = 2,
         MassCalOverride = 3,
@@ -160,7 +147,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
     public enum DataValueType
     {
-        UNDEFINED = 0,
         XAxisDouble = 1,
         PointXValues = 1,
         XAxisFloat = 2,
@@ -178,36 +164,29 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         Byte = 1,
         Int8 = 1,
         DfByte = 1,
-        DfvdtByte = 1,
         Int16 = 2,
         DfShort = 2,
-        DfvdtInt16 = 2,
         TwoByteInteger = 2,
         Int32 = 3,
         DfInt = 3,
-        DfvdtInt32 = 3,
         FourByteInteger = 3,
         Int64 = 4,
         DfLong = 4,
-        DfvdtInt64 = 4,
         EightByteInteger = 4,
         Single = 5,
         Float = 5,
         Real32 = 5,
         DfFloat = 5,
-        DfvdtSingle = 5,
         IEEE4ByteFloat = 5,
         Double = 6,
         DfDouble = 6,
-        DfvdtDouble = 6,
         IEEE8ByteFloat = 6,
         FixedPoint16 = 7
     }
 
     public enum XSamplingType
     {
-        Undefined = 0,
-        XType_Undefined = 0
+        Undefined = 0
     }
 
     public enum PointValueStorageScheme
@@ -219,8 +198,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
     public enum FragmentationMode
     {
-        NotDefined = 0,
-        CID = 1
+        NotDefined = 0
     }
 
     public enum IonDetectorGain

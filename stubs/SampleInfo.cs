@@ -17,24 +17,19 @@ namespace Agilent.MSAcquisition.SampleInfoRW
     public class AgtSampleInfo : IAgtSampleInfoReader
     {
         /// <summary>
-        /// Every field of the file, in its order, or only those named in fieldNames when it is not
-        /// null; a missing element reads as an empty text (data type 0).
+        /// Every field of the file, in its order (the library's one caller passes no fieldNames); a
+        /// missing element reads as an empty text (data type 0).
         /// </summary>
         public void GetSampleInfo(string dataFilePath, string[] fieldNames, out string[] fields, out string[] descriptions,
                                   out string[] values, out int[] dataTypes, out string[] units)
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(dataFilePath, "AcqData", "sample_info.xml"));
-            List<string> wanted = fieldNames == null ? null : new List<string>(fieldNames);
             List<string>[] texts = { new List<string>(), new List<string>(), new List<string>(), new List<string>() };
             List<int> types = new List<int>();
             foreach (XmlNode field in doc.SelectNodes("/SampleInfo/Field"))
             {
                 string name = Text(field, "Name");
-                if (wanted != null && !wanted.Contains(name))
-                {
-                    continue;
-                }
                 texts[0].Add(name);
                 texts[1].Add(Text(field, "DisplayName"));
                 texts[2].Add(Text(field, "Value"));

@@ -7,7 +7,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
     static public class FAResourceKeys
     {
         /// <summary>
-        /// Fields are public and writable, not const, so any caller can reassign a key for the
+        /// Most fields are public and writable, not const, so any caller can reassign a key for the
         /// whole process.
         /// </summary>
         static public string NOT_IMPLEMENTED = "Err_NotImplemented";

@@ -41,10 +41,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
         public MsScanXsdIo(string dataFilePath)
         {
-            if (string.IsNullOrWhiteSpace(dataFilePath))
-            {
-                throw new ArgumentException("Invalid (empty) dataFilePath");
-            }
         }
 
         /// <summary>
