@@ -96,11 +96,12 @@ namespace MsLib.Search
                         continue;
                     }
                     XElement[] arrays = spectrum.Descendants(Ns + "binaryDataArray").ToArray();
+                    XElement ion = spectrum.Descendants(Ns + "selectedIon").First();
                     yield return new Spectrum
                     {
                         Title = (string) spectrum.Attribute("id"),
-                        Mz = double.Parse(Cv(spectrum.Descendants(Ns + "selectedIon").First(), "MS:1000744"), CultureInfo.InvariantCulture),
-                        Charge = int.Parse(Cv(spectrum.Descendants(Ns + "selectedIon").First(), "MS:1000041") ?? "0"),
+                        Mz = double.Parse(Cv(ion, "MS:1000744"), CultureInfo.InvariantCulture),
+                        Charge = int.Parse(Cv(ion, "MS:1000041") ?? "0"),
                         Mzs = Decode(arrays.First(a => Cv(a, "MS:1000514") != null)),
                         Intensities = Decode(arrays.First(a => Cv(a, "MS:1000515") != null))
                     };

@@ -11,7 +11,7 @@ namespace MsLib.Search
     /// <summary>Step 5: scores the spectra of a peak list against the modified peptides.</summary>
     public static class SearchEngineAnalysis
     {
-        public const string ResultsHeader = "Title\tCharge\tPrecursor m/z\tSequence\tModifications\tScore\tProteins";
+        private const string ResultsHeader = "Title\tCharge\tPrecursor m/z\tSequence\tModifications\tScore\tProteins";
 
         /// <summary>The results file of the peak list with this number in a search folder.</summary>
         public static string ResultsFile(string folder, int fileIndex)

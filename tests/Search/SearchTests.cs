@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using MsLib.Search;
 using Xunit;
 
 namespace Tests.Search
@@ -13,7 +14,7 @@ namespace Tests.Search
         {
             global::Search.Program.Main(DigestionTests.Args(folder, "search", TestData.Get("search/" + peakList),
                 TestData.Get("search/test.apar"), folder, fileIndex.ToString(), "true"));
-            return File.ReadAllLines(Path.Combine(folder, "results" + fileIndex + ".txt")).Skip(1).Select(l => l.Split('\t')).ToArray();
+            return File.ReadAllLines(SearchEngineAnalysis.ResultsFile(folder, fileIndex)).Skip(1).Select(l => l.Split('\t')).ToArray();
         }
 
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Search
 {
-    /// <summary>002's Main: argument checks and the whole search through the helper programs.</summary>
+    /// <summary>002's Main: argument checks and the whole search through the helper programs; 001's folder pairing.</summary>
     public class ZenvezaCmdTests
     {
         // 002's Program is internal: its Main runs in this process through the AppDomain, with

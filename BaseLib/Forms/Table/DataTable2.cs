@@ -31,10 +31,7 @@ namespace BaseLib.Forms.Table
         public DataTable2(string name, string description)
         {
             table = new DataTable(name);
-            Description = description;
         }
-
-        public string Description { get; }
 
         public int RowCount => table.Rows.Count;
         public int ColumnCount => table.Columns.Count;
@@ -42,7 +39,7 @@ namespace BaseLib.Forms.Table
         /// <summary>Adds a column; its entries (of any type, here file paths) are shown as text.</summary>
         public void AddColumn(string name, int width, ColumnType type, string description, Visibility visibility)
         {
-            table.Columns.Add(new DataColumn(name, typeof(object)) {Caption = description});
+            table.Columns.Add(new DataColumn(name, typeof(object)));
             widths.Add(width);
             visibilities.Add(visibility);
         }
