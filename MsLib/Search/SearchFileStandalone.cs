@@ -25,7 +25,8 @@ namespace MsLib.Search
         /// share its digestion. The search folder is <paramref name="fixedFolder"/>, or a new
         /// temporary folder (removed at the end) when it is null. With
         /// <paramref name="external"/> the steps run as separate programs, else in this process.
-        /// Returns when all is done, when a step failed (reported through error), or after Stop.
+        /// Returns when all is done, when a parameter file cannot be read or a step failed (reported
+        /// through error), or after Stop.
         /// </summary>
         public void Start(int nThreads, List<string> peakLists, List<string> parameterFiles, string fixedFolder, bool proteinSummary,
             double minScore, Action<string> status, Action<string> error, bool external)
@@ -80,9 +81,17 @@ namespace MsLib.Search
                     Directory.Delete(proc, true);
                 }
                 Directory.CreateDirectory(proc);
-                for (int s = 0; s < apars.Length; s++)
+                try
                 {
-                    Parameters.WriteSearchCopy(apars[s], folders[s], nThreads);
+                    for (int s = 0; s < apars.Length; s++)
+                    {
+                        Parameters.WriteSearchCopy(apars[s], folders[s], nThreads);
+                    }
+                }
+                catch (Exception e)
+                {
+                    error(e.Message);
+                    return;
                 }
                 var range = Enumerable.Range(0, nThreads);
                 if (!Step("Digestion", "MqDigest.exe", folders.SelectMany(f => range.Select(c => new[] {c.ToString(), f})).ToList()) ||

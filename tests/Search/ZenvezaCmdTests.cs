@@ -63,6 +63,18 @@ namespace Tests.Search
         }
 
         [Fact]
+        public void AnUnreadableParameterFileIsReportedAndNoSearchRuns()
+        {
+            string folder = TestData.NewFolder();
+            string apar = Path.Combine(TestData.NewFolder(), "bad.apar");
+            File.WriteAllLines(apar, File.ReadAllLines(Apar).Where(l => !l.StartsWith("enzyme=")));
+            string[] printed = Main("-i", Apl, "-p", apar, "-f", folder);
+            Assert.Equal("Parameter 'enzyme' is missing in " + apar + Environment.NewLine, printed[1]);
+            Assert.False(File.Exists(Path.Combine(folder, "spectra.apl.results.txt")));
+            Assert.False(Directory.Exists(Path.Combine(folder, "proc")));
+        }
+
+        [Fact]
         public void LoadFolderPairsEachAplWithTheAparOfItsName()
         {
             string folder = TestData.NewFolder();
