@@ -2,7 +2,6 @@
 // the library's disposable readers, progress reporting and cancelling of long reads, and firing an
 // event to each of its handlers in turn.
 using System;
-using System.ComponentModel;
 
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
@@ -65,26 +64,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             FireEventSynchronously(handler, new object[] { sender, args });
         }
 
-        /// <summary>
-        /// Calls each handler and waits for it; a handler on a control is called on the control's thread.
-        /// </summary>
+        /// <summary>Calls each handler and waits for it.</summary>
         public static void FireEventSynchronously(Delegate handler, object[] args)
         {
-            if (handler == null)
+            if (handler != null)
             {
-                return;
-            }
-            foreach (Delegate target in handler.GetInvocationList())
-            {
-                ISynchronizeInvoke control = target.Target as ISynchronizeInvoke;
-                if (control != null && control.InvokeRequired)
-                {
-                    control.Invoke(target, args);
-                }
-                else
-                {
-                    target.DynamicInvoke(args);
-                }
+                handler.DynamicInvoke(args);
             }
         }
     }

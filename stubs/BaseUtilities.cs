@@ -63,15 +63,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             return value.ToString();
         }
 
-        public static bool IsScanTypeMSMS(MSScanType scanType)
-        {
-            return ((int)scanType & MsMsScanTypes) != 0;
-        }
-
         /// <summary>MS/MS scan types give MSMS, the others MS, a mix of both All.</summary>
         public static MSLevel MapScanTypeToMSLevel(MSScanType scanType)
         {
-            bool msms = IsScanTypeMSMS(scanType);
+            bool msms = ((int)scanType & MsMsScanTypes) != 0;
             bool ms = ((int)scanType & ~MsMsScanTypes) != 0;
             if (ms && msms)
             {

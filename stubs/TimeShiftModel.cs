@@ -49,23 +49,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
     public static class TimeShiftModelCreator
     {
-        /// <summary>Makes a model that keeps its own copy of the parameters.</summary>
+        /// <summary>Makes a model that holds the parameters.</summary>
         public static ITimeShiftModel CreateModel(ITimeShiftModelParameters parameters)
         {
             if (parameters.ModelType != TimeShiftModelType.Polynomial)
             {
                 throw new NotSupportedException("Time shift model type not supported: " + parameters.ModelType);
             }
-            TimeShiftModelParameters copy = new TimeShiftModelParameters();
-            copy.ModelType = parameters.ModelType;
-            if (parameters.Coefficients != null)
-            {
-                copy.Coefficients = new List<double>(parameters.Coefficients);
-            }
-            double minimum, maximum;
-            parameters.GetModeledTimeRange(out minimum, out maximum);
-            copy.SetModeledTimeRange(minimum, maximum);
-            return new PolynomialTimeShiftModel(copy);
+            return new PolynomialTimeShiftModel(parameters);
         }
 
         private class PolynomialTimeShiftModel : ITimeShiftModel
