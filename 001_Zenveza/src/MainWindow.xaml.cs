@@ -213,6 +213,7 @@ namespace Zenveza
 
             bool proteins = false;
             double minScore = 0;
+            bool validScore = true;
             string fixedSearchFolder = null;
             // All remaining UI settings are read in one dispatcher call. minScore is parsed only
             // when the protein summary is checked and otherwise stays 0.
@@ -221,11 +222,17 @@ namespace Zenveza
                 proteins = ProteinSummaryCheckBox.IsChecked ?? false;
                 if (proteins)
                 {
-                    minScore = double.Parse(MinScoreTextBox.Text);
+                    validScore = double.TryParse(MinScoreTextBox.Text, out minScore);
                 }
                 // A null folder means no fixed output folder was chosen.
                 fixedSearchFolder = (FixedFolderCheckBox.IsChecked ?? false) ? FixedFolderTextBox.Text : null;
             });
+            if (!validScore)
+            {
+                Dispatcher.Invoke(() => MessageBox.Show(this, "Please enter a numeric minimum score."));
+                Dispatcher.Invoke(new Action(Enable));
+                return;
+            }
 
             search = new SearchFileStandalone();
             search.Start(nthreads, msmFiles, parFileNames, fixedSearchFolder, proteins, minScore,
