@@ -55,10 +55,10 @@ namespace Agilent.MassSpectrometry
     // acquire read lock
     public bool AcquireLock()
     {
-      // Once a Start or End status has been loaded, the file is not reopened or reread; the cached
+      // Once an End status has been loaded, the file is not reopened or reread; the cached
       // values are returned as they are and no stream is held, so ReleaseLock has nothing to
       // close.
-      if (m_acquisitionStatus == AcqStatus.Start || m_acquisitionStatus == AcqStatus.End)
+      if (m_acquisitionStatus == AcqStatus.End)
       {
         return true;
       }
@@ -89,11 +89,11 @@ namespace Agilent.MassSpectrometry
           }
           else
           {
-            // FileShare.None makes this read an exclusive lock, so a writer in another process
+            // FileShare.Read lets other readers share the file while a writer in another process
             // cannot truncate the file while it is being parsed; the stream stays open after the
             // read and holds the lock until ReleaseLock.
             m_fileStream = new FileStream(m_contentsFilePath, FileMode.Open,
-            FileAccess.Read, FileShare.None);
+            FileAccess.Read, FileShare.Read);
             readAcqStatus = ReadFile(m_fileStream);
           }
 

@@ -9,17 +9,18 @@ namespace Tests.Agilent
     public class ContentsXmlTests
     {
         [Fact]
-        public void ReadsStatusAndTimeStampUnderAnExclusiveLock()
+        public void ReadsStatusAndTimeStampUnderAReadLock()
         {
-            // A copy, since the lock keeps other tests from copying the sample while it is held.
+            // A copy, since the lock keeps writers out of its Contents.xml while it is held.
             string dataFile = TestData.Copy("Sample.d");
             string contentsFile = Path.Combine(dataFile, "AcqData", "Contents.xml");
             ContentsXmlReader reader = new ContentsXmlReader(dataFile);
 
             Assert.True(reader.AcquireLock());
-            Assert.Throws<IOException>(() => new FileStream(contentsFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite).Dispose());
-            reader.ReleaseLock();
+            Assert.Throws<IOException>(() => new FileStream(contentsFile, FileMode.Open, FileAccess.Write, FileShare.ReadWrite).Dispose());
             new FileStream(contentsFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite).Dispose();
+            reader.ReleaseLock();
+            new FileStream(contentsFile, FileMode.Open, FileAccess.Write, FileShare.ReadWrite).Dispose();
 
             Assert.Equal(AcqStatus.End, reader.AcqStatus);
             Assert.Equal(new DateTime(2020, 1, 1, 10, 0, 0, DateTimeKind.Utc), reader.AcqDateTime.ToUniversalTime());
