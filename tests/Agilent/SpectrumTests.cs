@@ -43,6 +43,11 @@ namespace Tests.Agilent
             Assert.Equal(new double[] { 2, 4 }, chromatogram.XArrayHighFrag);
             Assert.Equal(new float[] { Peak(2, 2) + Peak(2, 3), Peak(4, 2) + Peak(4, 3) }, chromatogram.YArrayHighFrag);
 
+            // Drift bin 2 alone takes that spectrum's TIC, 100 + its peak.
+            chromatogram = access.FourDSlice.Get2DSlice(new DoubleRange(0, 1, MidacUnits.Minutes),
+                new DoubleRange(2, 2, MidacUnits.DriftBinIndex), null, InstrumentCurveType.None, AbundanceMeasure.Sum, null, ref histogram);
+            Assert.Equal(new float[] { 100 + Peak(1, 2), 100 + Peak(3, 2) }, chromatogram.YArray);
+
             // The details of frames 1 and 2, drift bins 2 and 3 (0.5 ms each).
             IMidacMsDetails details = (IMidacMsDetails)access.TfsSpecDetails(new[] { 1, 2 }, AbundanceMeasure.Sum);
             access.FillExtractDetails(new[] { 1, 2 }, 2, 3, access.FileInfo.FileUnitConverter, AbundanceMeasure.Sum, AbundanceMeasure.Sum, ref details);

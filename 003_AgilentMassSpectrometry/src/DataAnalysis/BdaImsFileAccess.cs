@@ -4429,9 +4429,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 for (int i = allBins.Count - 1; i >= 0; i--)
                 {
-                    // Records are filtered by scan bin number, which is compared directly with the
-                    // range supplied.
-                    if (!driftBinRange.Contains((int)allBins[i]))
+                    // Records are filtered by scan bin number, which starts at 1, so it is
+                    // shifted to a 0-based drift index before comparing with the range supplied.
+                    if (!driftBinRange.Contains((int)allBins[i] - 1))
                     {
                         allBins.RemoveAt(i);
                     }
