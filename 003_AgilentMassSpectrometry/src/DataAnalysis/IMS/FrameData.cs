@@ -152,8 +152,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         }
 
         /// <summary>
-        /// Copy constructor. It duplicates the arrays and scan records, but not the frame method or
-        /// the compressor.
+        /// Copy constructor. It duplicates the arrays and scan records, shares the frame method and
+        /// gives the copy its own compressor.
         /// </summary>
         public FrameData(FrameData src)
         {
@@ -227,6 +227,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             {
                 throw new Exception("Frame cannot be finalized for storage more than once");
             }
+            bool tfsRecSupplied = (m_tfsScanRec != null && m_tfsProfileAbundArray == null);
 
             // =====================================
             // Generate TFS (Total frame spectrum)
@@ -386,6 +387,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 m_tfsScanRec.FrameId = m_frameRecord.FrameId;
                 m_tfsScanRec.ScanId = nextScanId++;
                 m_tfsScanRec.Tic = 0;
+            }
+            else if (tfsRecSupplied)
+            {
+                m_tfsScanRec.ScanId = nextScanId++;
             }
 
             // =====================================
@@ -1057,6 +1062,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
         private void CopyFrom(FrameData src)
         {
+            m_byteCompressor = new RlzByteCompression();
+            m_frameMethodRef = src.m_frameMethodRef;
             m_autoAccumulateTfs = src.m_autoAccumulateTfs;
             m_finalized = src.m_finalized;
 
