@@ -629,7 +629,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             // whatever units ChangeUnits last set.
             MidacUnits units = m_mzRange.Units;
             m_mzRange = new DoubleRange(m_tofBinRange.Min, m_tofBinRange.Max, MidacUnits.FlightTimeBinIndex);
-            ((IMidacUnitConverter)m_fileInfo.FileUnitConverter).Convert(units, ref m_mzRange);
+            ((IMidacUnitConverter)m_frameUnitConverter).Convert(units, ref m_mzRange);
             // Store a copy, not the reference, so later edits to the live bin range still compare
             // as a change and force a rebuild.
             m_lastTofBinRange = m_tofBinRange.Clone();
