@@ -437,7 +437,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         {
                             fm.ImsGateOpenTime = 1.0d;
                         }
-                        if (fm.FragOpMode != Agilent.MassSpectrometry.MIDAC.FragmentationOpMode.BIAS_CID || fm.FragOpMode != Agilent.MassSpectrometry.MIDAC.FragmentationOpMode.OFF && fm.FragEnergyMode == FragEnergyMode.Uninitialized)
+                        if (fm.FragOpMode != Agilent.MassSpectrometry.MIDAC.FragmentationOpMode.BIAS_CID && fm.FragOpMode != Agilent.MassSpectrometry.MIDAC.FragmentationOpMode.OFF && fm.FragEnergyMode == FragEnergyMode.Uninitialized)
                         {
                             fm.FragEnergyMode = FragEnergyMode.Fixed;
                         }
