@@ -182,10 +182,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         foreach (IFragEnergySegmentEndPoint ep in fm.FragEnergySegments)
                         {
                             xmlWriter.WriteStartElement("EndPoint");
-                            // These two attributes use the current culture rather than the
-                            // invariant provider used for every other value.
-                            xmlWriter.WriteAttributeString("db", ep.DriftBin.ToString());
-                            xmlWriter.WriteAttributeString("e", ep.FragmentationEnergy.ToString());
+                            // These two attributes use the invariant provider used for every
+                            // other value.
+                            xmlWriter.WriteAttributeString("db", ep.DriftBin.ToString(prov));
+                            xmlWriter.WriteAttributeString("e", ep.FragmentationEnergy.ToString(prov));
                             xmlWriter.WriteEndElement(); // EndPoint
                         }
                         xmlWriter.WriteEndElement(); // FragEnergySegments
@@ -548,7 +548,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                                 && float.TryParse(
                                     feStr,
                                     NumberStyles.Number,
-                                    CultureInfo.InstalledUICulture,
+                                    CultureInfo.InvariantCulture,
                                     out fe)
                                 && driftBin >= 0
                                 && !float.IsNaN(fe))
