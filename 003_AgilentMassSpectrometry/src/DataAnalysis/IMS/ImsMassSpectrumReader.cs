@@ -542,8 +542,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         }
 
         /// <summary>
-        /// This variant keeps null scan records in the list, so GetFrameSpectra would reject them
-        /// with an exception from ReadSpec_Prep.
+        /// This variant keeps null scan records in the list, and GetFrameSpectra leaves their slots
+        /// null.
         /// </summary>
         public void ReadProfileTfs(List<short> frameIdList,
                                    out List<IRlzArrayIterator> specIterList, out List<RlzArrayMetrics> metricList)
@@ -718,6 +718,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     long offset;
                     int blockLength;
                     arrIndex++;
+                    if (scanRec == null)
+                    {
+                        continue;
+                    }
                     ReadSpec_Prep(scanRec, out driftBinIdx, out offset, out blockLength);
 
                     // Get block from binary file
