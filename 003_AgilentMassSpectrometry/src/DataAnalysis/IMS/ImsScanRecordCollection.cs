@@ -183,8 +183,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             }
             set
             {
-                // Replacing a record through the indexer does not clear the flag, so a new record
-                // set this way stays unlinked until something else resets it.
+                // Replacing or adding a record through the indexer clears the flag so the new
+                // record is linked on the next call.
+                m_linkedToFormats = false;
                 m_dict[key] = value;
             }
         }
