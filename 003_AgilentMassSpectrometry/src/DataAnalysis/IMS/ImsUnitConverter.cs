@@ -443,9 +443,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
             // Scalar fields are compared first. The null-state checks that follow guarantee equal
             // array lengths before the element loops index into the other converter's arrays.
-            if (this.m_tofBinWidth != otherConverter.m_tofBinWidth ||
-                this.m_driftA != otherConverter.m_driftA ||
-                this.m_driftB != otherConverter.m_driftB)
+            if (!EqualDoubles(this.m_tofBinWidth, otherConverter.m_tofBinWidth) ||
+                !EqualDoubles(this.m_driftA, otherConverter.m_driftA) ||
+                !EqualDoubles(this.m_driftB, otherConverter.m_driftB))
             {
                 return false;   // Linear values differ
             }
