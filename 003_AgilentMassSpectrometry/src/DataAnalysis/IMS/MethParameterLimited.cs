@@ -193,7 +193,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         protected override bool VLimitEqual( IMethParameter<T> src )
         {
             MethParameterLimited<T, TLimit> otherLimited = src as MethParameterLimited<T, TLimit>;
-            return m_limits.Equals( otherLimited.m_limits );
+            if( otherLimited == null )
+            {
+                return false;
+            }
+            return object.Equals( m_limits, otherLimited.m_limits );
         }
 
         protected override bool VValidate( bool checkLimits )
