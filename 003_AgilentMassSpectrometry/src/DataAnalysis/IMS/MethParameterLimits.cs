@@ -90,8 +90,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             // source.
             if( m_isCloneableT == true )
             {
-                m_maximum = (T)( (ICloneable)src.m_maximum ).Clone();
-                m_minimum = (T)( (ICloneable)src.m_minimum ).Clone();
+                m_maximum = ( src.m_maximum == null ) ? default( T ) : (T)( (ICloneable)src.m_maximum ).Clone();
+                m_minimum = ( src.m_minimum == null ) ? default( T ) : (T)( (ICloneable)src.m_minimum ).Clone();
             }
             else
             {
