@@ -328,7 +328,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     if (m_parameters.ContainsKey(key))
                     {
                         //replace existing parameter
-                        m_parameters[key] = value.Clone();
+                        IMethParameter newParm = value.Clone();
+                        m_parameters[key].ValueChangedEvent -= OnValueChangeEvent;
+                        m_parameters[key] = newParm;
+                        newParm.ValueChangedEvent += OnValueChangeEvent;
                     }
                     else
                     {
