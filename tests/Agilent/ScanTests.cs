@@ -41,7 +41,9 @@ namespace Tests.Agilent
             Assert.True(ims.FileUnitConverter.Convert(MidacUnits.MassToCharge, MidacUnits.FlightTimeBinIndex, ref value));
             Assert.Equal(44, value, 9);
 
+            // Asking for the cycle kind first reads the time segments before the scans.
             IMsScanInfoAccess nonIms = BdaMsFileAccess.GetMsScanInfoAccessor(TestData.Copy("NonIms.d"));
+            Assert.False(nonIms.HasFixedCycleData);
             nonIms.ReadFiles();
             Assert.False(nonIms.HasImsFrames);
             scans = nonIms.ScanInfoCollection;
@@ -56,10 +58,10 @@ namespace Tests.Agilent
         [Fact]
         public void RejectsScanFilesThatDoNotFit()
         {
-            // The time segments count more scans than MSScan.bin holds: the non-IMS read keeps none.
+            // The time segments count more scans than MSScan.bin holds: the non-IMS read fails.
             string nonIms = TestData.Copy("NonIms.d");
             Replace(nonIms, "MSTS.xml", "<NumOfScans>3<", "<NumOfScans>4<");
-            Assert.Empty(Read(nonIms).ScanInfoCollection);
+            Assert.Contains("only read 3", Assert.Throws<Exception>(() => Read(nonIms)).Message);
 
             // Once the acquisition has ended, every time segment gives its number of scans.
             string ims = TestData.Copy("Sample.d");

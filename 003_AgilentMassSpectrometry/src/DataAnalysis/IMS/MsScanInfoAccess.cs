@@ -302,7 +302,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         // This captures the previous entry count before UpdateTimeSegmentInfo
                         // overwrites it. Keep this line ahead of that call, or the comparison
                         // below always sees equal counts.
-                        Int64 numScans = m_numTimeSegEntries;
+                        Int64 numScans = (m_scanIo == null) ? 0L : m_numTimeSegEntries;
                         AcqStatus acqStatus = m_contentsReader.AcqStatus;
                         m_acqComplete = (acqStatus == AcqStatus.Complete || acqStatus == AcqStatus.Stopped);
 
@@ -616,13 +616,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         imsMethodId = frameRec.FrameMethodId;
                         frameMassCalId = imsMeth.DefMassCalId;
                         frameMassPeriodMs = imsMeth.FrameMsXPeriod;
-                        // frameMaxMs is already one less than MaxMsPerFrame, and the lines below
-                        // subtract one more. Worked example: a MaxMsPerFrame of 100 gives
-                        // frameMaxMs = 99, a bin range of 0 to 98, and a drift end of 98 times
+                        // frameMaxMs is one less than MaxMsPerFrame, so it is the last bin
+                        // index. Worked example: a MaxMsPerFrame of 100 gives
+                        // frameMaxMs = 99, a bin range of 0 to 99, and a drift end of 99 times
                         // driftPeriodMs.
                         frameMaxMs = imsMeth.MaxMsPerFrame - 1;
                         driftPeriodMs = imsMeth.FrameDtPeriod;
-                        break;
                     }
                 }
 
@@ -634,10 +633,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 //
                 //  Give the converter the information it needs (mass, time and ion mobility)
                 //
-                IDoubleRange tof = new DoubleRange(0, (frameMaxMs - 1) * driftPeriodMs, MidacUnits.Milliseconds);
+                IDoubleRange tof = new DoubleRange(0, frameMaxMs * driftPeriodMs, MidacUnits.Milliseconds);
 
                 ret.MassXUnitValues(combinedCal, frameMassPeriodMs);
-                ret.DriftXUnitValues(new IntRange(0, frameMaxMs - 1), tof);
+                ret.DriftXUnitValues(new IntRange(0, frameMaxMs), tof);
 
                 // cache informtion for the next file unit conversion
                 m_lastFrameUnitConverter = ret;
@@ -955,8 +954,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         {
             lock (m_lockObj)
             {
-                // Any failure in the non-IMS read is swallowed, which leaves m_scanIo null or
-                // partly read. Callers can only detect this through null checks.
+                // Any failure in the non-IMS read leaves m_scanIo null and is passed on to the
+                // caller.
                 try
                 {
                     m_scanIo = null;
@@ -978,7 +977,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 }
                 catch (System.Exception)
                 {
-                    // a failed read is not reported to the caller
+                    // a partly read reader is not kept
+                    m_scanIo = null;
+                    throw;
                 }
             }
         }
