@@ -266,9 +266,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
       }
       set
       {
-        // Replacing a value does not call MarkDirty, so link flags stay set although the new
-        // record has not been linked.
+        // Setting a value calls MarkDirty, so link flags are cleared until the new record is linked.
         m_dict[key] = value;
+        MarkDirty();
       }
     }
 
