@@ -323,6 +323,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             List<double> massArray = new List<double>();
             IMsScanRec prevScan = null;
             m_overallStorageMode = MSStorageMode.UndefinedSpectra;
+            m_overallMeasuredMassMin = Double.MaxValue;
+            m_overallMeasuredMassMax = Double.MinValue;
             int scanCount = 0;
 
             for (int row = 0; row < m_scanRecords.Count; row++)
@@ -395,6 +397,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 prevScan = newRec;
             }
 
+            if (m_overallMeasuredMassMin > m_overallMeasuredMassMax)
+            {
+                m_overallMeasuredMassMin = 0.0;
+                m_overallMeasuredMassMax = 0.0;
+            }
             // TotalScansPresent counts kept scans only, not all rows in m_scanRecords.
             scanFileInfo.TotalScansPresent = scanCount;
             scanFileInfo.SpectraFormat = m_overallStorageMode;
@@ -539,6 +546,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 newRec.MeasuredMassRangeMinValue = pa.MinMz;
                 newRec.MeasuredMassRangeMaxValue = pa.MaxMz;
+                m_overallMeasuredMassMin = Math.Min(m_overallMeasuredMassMin, pa.MinMz);
+                m_overallMeasuredMassMax = Math.Max(m_overallMeasuredMassMax, pa.MaxMz);
             }
             newRec.ThresholdValue = frameMethod.Threshold;
             newRec.ChromScaleFactorValue = 1.0f;
@@ -551,7 +560,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 newRec.FragmentationModeValue = FragmentationMode.CID;
                 newRec.MsLevelValue = MSLevel.MSMS;
-                newRec.MsScanTypeValue = MSScanType.SIM;
+                newRec.MsScanTypeValue = MSScanType.ProductIon;
                 newRec.MzOfInterestValue = frameRec.IsolationMz;
                 newRec.ChargeStateValue = frameRec.IsolationZ;
                 if (!Double.IsNaN(frameRec.IsolationEndMz) && !Double.IsNaN(frameRec.IsolationStartMz))
