@@ -27,9 +27,17 @@ namespace Tests.Agilent
             AssertModel(ReadBackup(acqData, "SepTimeAlign[1].xml"), 1, 20, 0.5, 2, 0.1);
             AssertModel(ReadBackup(acqData, "SepTimeAlign[2].xml"), 0, 10, 0.01, 1);
 
+            // With a gap in the numbers, each backup moves up by one and the current file still
+            // becomes [1].
+            File.Move(Path.Combine(acqData, "SepTimeAlign[2].xml"), Path.Combine(acqData, "SepTimeAlign[3].xml"));
+            timeShift.WriteTimeShiftXmlFile();
+            AssertModel(ReadBackup(acqData, "SepTimeAlign[1].xml"), 2, 30, -1);
+            AssertModel(ReadBackup(acqData, "SepTimeAlign[2].xml"), 1, 20, 0.5, 2, 0.1);
+            AssertModel(ReadBackup(acqData, "SepTimeAlign[4].xml"), 0, 10, 0.01, 1);
+
             timeShift.RemoveCurrent();
             Assert.False(BDATimeShiftUtils.FileHasTimeShiftData(dataFile, false));
-            Assert.Equal(2, Directory.GetFiles(acqData, "SepTimeAlign*").Length);
+            Assert.Equal(3, Directory.GetFiles(acqData, "SepTimeAlign*").Length);
             timeShift.RemoveAll();
             Assert.Empty(Directory.GetFiles(acqData, "SepTimeAlign*"));
         }

@@ -137,11 +137,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     fs.Close();
                 }
                 // A failed write deletes the output so readers never see a truncated XML file;
-                // errors are swallowed and the method reports nothing to the caller.
+                // the error is then passed on to the caller.
                 if (File.Exists(shiftFilePath))
                 {
                     File.Delete(shiftFilePath);
                 }
+                throw;
 			}
 
             return;
@@ -499,7 +500,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     if (iEnd > iStart)
                     {
                         string nStr = fileName.Substring(iStart + 1, (iEnd - iStart - 1));
-                        backupFileNumbers.Add(Convert.ToInt32(nStr));
+                        int n;
+                        if (Int32.TryParse(nStr, NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+                        {
+                            backupFileNumbers.Add(n);
+                        }
                     }
                 }
             }
@@ -519,16 +524,21 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
             try
             {
-                // Moves assume the backups are numbered 1..Count-1 without gaps; working from the
+                // Each existing backup moves from its own number to the next; working from the
                 // highest number down means each target name is already free. With backups [1] and
                 // [2], [2] becomes [3] and then [1] becomes [2].
                 for (int k = backupFileNumbers.Count - 1; k > 0; k--)
                 {
-                    string moveFileNameOld = string.Format("{0}[{1}].xml", Path.GetFileNameWithoutExtension(BDATimeShiftUtils.TimeShiftFileName), k);
-                    string moveFileNameNew = string.Format("{0}[{1}].xml", Path.GetFileNameWithoutExtension(BDATimeShiftUtils.TimeShiftFileName), k + 1);
+                    int n = backupFileNumbers[k];
+                    string moveFileNameOld = string.Format("{0}[{1}].xml", Path.GetFileNameWithoutExtension(BDATimeShiftUtils.TimeShiftFileName), n);
+                    string moveFileNameNew = string.Format("{0}[{1}].xml", Path.GetFileNameWithoutExtension(BDATimeShiftUtils.TimeShiftFileName), n + 1);
 
                     string oldPath = Path.Combine(m_acqDataPath, moveFileNameOld);
                     string newPath = Path.Combine(m_acqDataPath, moveFileNameNew);
+                    if (n <= 0 || !File.Exists(oldPath))
+                    {
+                        continue;
+                    }
                     File.Move(oldPath, newPath);
                 }
             }
