@@ -393,9 +393,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             ICoeffSet irmCoeffSet = null;
             if (irmCoeffSet == null && m_irmScanDict != null && m_irmScanDict.Count > 0)
             {
-                // The IRM key is the nearest lower scan in the scan map; the coefficient
-                // dictionary is then indexed with it, so both dictionaries must share their keys.
+                // The scan map entry for the nearest lower scan names the scan whose IRM
+                // coefficients apply; the coefficient dictionary is then indexed with that scan.
                 keyNum = IrmScanNumberToUse(scanNumber);
+                if (keyNum > 0)
+                {
+                    keyNum = m_irmScanDict[keyNum];
+                }
 
                 // Even if there is a list entry, it may have a null calibration
                 if (keyNum > 0 && m_irmCoeffDict[keyNum] != null)
