@@ -310,8 +310,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 }
                             }
 
-                            // With no indexed offsets the data file is never opened and the user
-                            // read stays pending.
+                            // With no indexed offsets the data file is never opened and there is
+                            // nothing more to read from it.
                             if (userOverrideDict.Count > 0)
                             {
                                 calFileStream = new FileStream(calFileUserNamePath, FileMode.Open,
@@ -410,6 +410,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 }
                                 m_overridesWereRead = true;
                                 // Only clear this flag if we have ingested the file.
+                                m_userReadPending = false;
+                            }
+                            else
+                            {
                                 m_userReadPending = false;
                             }
                         }
