@@ -53,6 +53,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Utilities
                     }
                     return false;
                 case DeviceType.QuadrupoleTimeOfFlight:
+                    if (msInfo.CollisionEnergies.Length > 1)
+                    {
+                        return true;
+                    }
+                    return false;
                 default:
                     return false;
             }
