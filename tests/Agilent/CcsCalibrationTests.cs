@@ -55,6 +55,10 @@ namespace Tests.Agilent
             reader = new ImsCcsInfoReader();
             reader.Read(dataFile);
             Assert.False(reader.HasSingleFieldCcsInformation);
+
+            // Without the override, the pressure factor falls back to the file's default.
+            readBack.RemoveOverrideCalibration(ImsCcsCalType.MultiFieldCal);
+            Assert.Equal(1.0, readBack.PressureFactor);
         }
     }
 }

@@ -214,6 +214,7 @@ public class ImsCcsCalIo : ImsCcsInfoReader, IImsCcsCalIo
             {
                 pressureFactor = double.NaN;
                 m_fileOverridePressureFactor = double.NaN;
+                PressureCorrectionFactor = double.NaN;
             }
             else
             {
@@ -553,8 +554,8 @@ public class ImsCcsCalIo : ImsCcsInfoReader, IImsCcsCalIo
             WriteCalFile(m_fileOverrideImsCalPath, true, pressureFactor, newTfix, newBeta, newGasFormula, newGasMass);
             m_fileOverrideBeta = newBeta;
             m_fileOverrideTFix = newTfix;
-            m_fileDefaultDGMass = newGasMass;
-            m_fileDefaultDGFormula = newGasFormula;
+            m_fileOverrideDGMass = newGasMass;
+            m_fileOverrideDGFormula = newGasFormula;
             Beta = newBeta;
             TFix = newTfix;
             DriftGasMass = newGasMass;
