@@ -477,9 +477,9 @@ namespace Agilent.MassSpectrometry.MIDAC
                             if (iterator.MoveNext())
                             {
                                 string strTFix = iterator.Current.Value;
-                                // If parsing fails, TryParse sets dTFix to 0, not NaN, and 0 is
-                                // then treated as a valid value.
-                                double.TryParse(strTFix, numberStyle, culture, out dTFix);
+                                // If parsing fails, TryParse sets dTFix to 0, so it is reset to
+                                // NaN here.
+                                if (!double.TryParse(strTFix, numberStyle, culture, out dTFix)) { dTFix = Double.NaN; }
                             }
 
                             xpathPressureFactor = nav.Compile("//" + strCalName + "// Beta");
@@ -487,7 +487,7 @@ namespace Agilent.MassSpectrometry.MIDAC
                             if (iterator.MoveNext())
                             {
                                 string strBeta = iterator.Current.Value;
-                                double.TryParse(strBeta, numberStyle, culture, out dBeta);
+                                if (!double.TryParse(strBeta, numberStyle, culture, out dBeta)) { dBeta = Double.NaN; }
                             }
 
                             xpathPressureFactor = nav.Compile("//" + strCalName + "// DriftGas");
@@ -501,7 +501,7 @@ namespace Agilent.MassSpectrometry.MIDAC
                                 string strDGMass = iterator.Current.GetAttribute("mass", "");
                                 if (!String.IsNullOrWhiteSpace(strDGMass))
                                 {
-                                    double.TryParse(strDGMass, numberStyle, culture, out dDGMass);
+                                    if (!double.TryParse(strDGMass, numberStyle, culture, out dDGMass)) { dDGMass = Double.NaN; }
                                 }
                             }
                         }
