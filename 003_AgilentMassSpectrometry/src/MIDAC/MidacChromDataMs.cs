@@ -29,7 +29,7 @@ namespace Agilent.MassSpectrometry.MIDAC
       {
         m_chromFilters = src.m_chromFilters.Clone();
       }
-      // ChromatogramType is not copied, so a copy always starts as Unspecified.
+      m_chromType = src.m_chromType;
       m_isCycleSummed = src.m_isCycleSummed;
       m_xUnit = src.m_xUnit;
       if (src.m_xArray != null)
