@@ -192,8 +192,8 @@ namespace Agilent.MassSpectrometry.MIDAC
             if (value[ii].Units != MidacUnits.MassToCharge)
               throw new System.InvalidOperationException( "MzOfInterestRanges must be in m/z units");
           }
-          m_mzOfInterestRanges = value;
         }
+        m_mzOfInterestRanges = value;
       }
       get { return m_mzOfInterestRanges; }
     }
@@ -397,31 +397,31 @@ namespace Agilent.MassSpectrometry.MIDAC
       {
         m_acqTimeRanges = new IDoubleRange[src.m_acqTimeRanges.Length];
         for (int ii=0; ii<src.m_acqTimeRanges.Length; ii++)
-          m_acqTimeRanges[ii] = src.m_acqTimeRanges[ii].Clone();
+          m_acqTimeRanges[ii] = (src.m_acqTimeRanges[ii] == null) ? null : src.m_acqTimeRanges[ii].Clone();
       }
       if (src.m_driftTimeRanges != null)
       {
         m_driftTimeRanges = new IDoubleRange[src.m_driftTimeRanges.Length];
         for (int ii = 0; ii < src.m_driftTimeRanges.Length; ii++)
-          m_driftTimeRanges[ii] = src.m_driftTimeRanges[ii].Clone();
+          m_driftTimeRanges[ii] = (src.m_driftTimeRanges[ii] == null) ? null : src.m_driftTimeRanges[ii].Clone();
       }
       if (src.m_mzExcludeRanges != null)
       {
         m_mzExcludeRanges = new IDoubleRange[src.m_mzExcludeRanges.Length];
         for (int ii = 0; ii < src.m_mzExcludeRanges.Length; ii++)
-          m_mzExcludeRanges[ii] = src.m_mzExcludeRanges[ii].Clone();
+          m_mzExcludeRanges[ii] = (src.m_mzExcludeRanges[ii] == null) ? null : src.m_mzExcludeRanges[ii].Clone();
       }
       if (src.m_mzIncludeRanges != null)
       {
         m_mzIncludeRanges = new IDoubleRange[src.m_mzIncludeRanges.Length];
         for (int ii = 0; ii < src.m_mzIncludeRanges.Length; ii++)
-          m_mzIncludeRanges[ii] = src.m_mzIncludeRanges[ii].Clone();
+          m_mzIncludeRanges[ii] = (src.m_mzIncludeRanges[ii] == null) ? null : src.m_mzIncludeRanges[ii].Clone();
       }
       if (src.m_mzOfInterestRanges != null)
       {
         m_mzOfInterestRanges = new IDoubleRange[src.m_mzOfInterestRanges.Length];
         for (int ii = 0; ii < src.m_mzOfInterestRanges.Length; ii++)
-          m_mzOfInterestRanges[ii] = src.m_mzOfInterestRanges[ii].Clone();
+          m_mzOfInterestRanges[ii] = (src.m_mzOfInterestRanges[ii] == null) ? null : src.m_mzOfInterestRanges[ii].Clone();
       }
     }
 
