@@ -488,9 +488,8 @@ namespace Agilent.MassSpectrometry
 
             {
                 int endBin = accBin;
-                // The count is measured from the first data bin (prevEndBin), not from firstBin as
-                // AddToCurrent does.
-                int numBins = endBin - prevEndBin + 1;
+                // The count is measured from firstBin, as AddToCurrent does.
+                int numBins = endBin - firstBin + 1;
                 outData[0] = (Int32)(0xA0000000L | (numBins & 0x0fffffff));
                 int[] outArray = outData.ToArray();
                 IRlzArrayIterator ret = new RlzIntIterator(2, firstBin, outArray);
