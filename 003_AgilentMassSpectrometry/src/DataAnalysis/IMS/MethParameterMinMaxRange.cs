@@ -107,7 +107,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         protected override bool VLimitEqual( IMethParameter<IRange<T>> src )
         {
             MethParameterMinMaxRange<T> otherRange = src as MethParameterMinMaxRange<T>;
-            return m_limits.Equals( otherRange.m_limits );
+            if( otherRange == null )
+            {
+                return false;
+            }
+            return object.Equals( m_limits, otherRange.m_limits );
         }
 
         /// <summary>
