@@ -32,8 +32,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         public IImsFrameBinRecord this[short key]
         {
             get { return ((IDictionary <short, IImsFrameBinRecord>)this)[key]; }
-            // The indexer setter does not call MarkDirty, so replacing a record under an existing
-            // key leaves the cached ordered arrays, cycle count and link flags as they were.
+            // The setter calls MarkDirty, so the cached ordered arrays, cycle count and link flags
+            // are rebuilt after a record is replaced or added.
             set { ((IDictionary <short, IImsFrameBinRecord>)this)[key] = value; }
         }
 
@@ -233,9 +233,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         IImsFrameBinRecord IDictionary<short, IImsFrameBinRecord>.this[short key]
         {
             get { return m_records[key]; }
-            // Same path as the public indexer: no MarkDirty, so cached order and links are not
-            // invalidated.
-            set { m_records[key] = value; }
+            // Same path as the public indexer: MarkDirty invalidates cached order and links.
+            set { m_records[key] = value; MarkDirty(); }
         }
 
         #endregion
