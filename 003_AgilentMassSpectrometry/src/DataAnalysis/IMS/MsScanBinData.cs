@@ -196,8 +196,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
             set
             {
-                // The indexer setter does not set m_dirty, so replacing or adding a record through
-                // it leaves the previously built indices in place.
+                // Replacing or adding a record through the indexer sets m_dirty, so the indices
+                // are built again.
+                this.m_dirty = true;
                 m_records[key] = value;
             }
         }
