@@ -1,7 +1,7 @@
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     /// <summary>
-    /// DBA Progress EventHandler signature.
+    /// BDA Progress EventHandler signature.
     /// </summary>
     public delegate void BDAProgressEventHandler(object sender, BDAProgressEventArgs args);
 }
