@@ -632,7 +632,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 {
                     ValidateFileIsOpen();
 
-                    return m_msScanInfoAccess as ITofMassCalibrations; ;
+                    return m_msScanInfoAccess as ITofMassCalibrations;
                 }
             }
         }
@@ -1223,8 +1223,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 List<IDoubleRange> mzRanges = new List<IDoubleRange>();
                 foreach (double mz in centerMzList)
                 {
-                    double storeMz = (double)mz;
-                    mzRanges.Add(new DoubleCwRange(storeMz, storeMz, storeMz, MidacUnits.MassToCharge));
+                    mzRanges.Add(new DoubleCwRange(mz, mz, mz, MidacUnits.MassToCharge));
                 }
                 mzRanges.AddRange(mzRangeList);
 
@@ -1290,10 +1289,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 return null;
             }
-            IImsFrameInfo returnInfo = null;
-            returnInfo = PrepareFrameInfo(wantedFrameNumList.ToArray(), abundMeasure);
-
-            return returnInfo;
+            return PrepareFrameInfo(wantedFrameNumList.ToArray(), abundMeasure);
         }
 
         /// <summary>
@@ -1351,7 +1347,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 short frameId = m_frameBinData.FrameIdFromFrameNumber(i);
                 IImsFrameBinRecord record = m_frameBinData[frameId];
-                IImsFrameMethod framMeth = m_frameMethData[record.FrameMethodId];
+                IImsFrameMethod frameMeth = m_frameMethData[record.FrameMethodId];
 
                 // A Mixed class filter accepts every frame.
                 if (checkFragClass && fragmentClass != MidacLib.FragmentationClass.Mixed &&
@@ -1363,20 +1359,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // Every requested mode flag must be set on the frame. Undefined matches only
                 // frames whose mode is also Undefined.
                 if (checkFragOpMode &&
-                    ((fragOpMode & framMeth.FragOpMode) != fragOpMode ||
+                    ((fragOpMode & frameMeth.FragOpMode) != fragOpMode ||
                      (fragOpMode == MidacLib.FragmentationOpMode.Undefined &&
-                      framMeth.FragOpMode != fragOpMode)))
+                      frameMeth.FragOpMode != fragOpMode)))
                 {
                     continue;
                 }
 
-                if (checkIonMode && ionMode != framMeth.IonizationMode)
+                if (checkIonMode && ionMode != frameMeth.IonizationMode)
                 {
                     continue;
                 }
 
                 if (checkIonPolarity && ionPolarity != IonPolarity.Mixed &&
-                    ionPolarity != framMeth.FrameIonPolarity)
+                    ionPolarity != frameMeth.FrameIonPolarity)
                 {
                     continue;
                 }
@@ -1388,7 +1384,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     // any energy fails an energy filter.
                     if (float.IsNaN(fragEnergy))
                     {
-                        fragEnergy = framMeth.FragEnergy;
+                        fragEnergy = frameMeth.FragEnergy;
                     }
                     if (float.IsNaN(fragEnergy) || fragEnergyRange == null || !fragEnergyRange.Contains(fragEnergy))
                     {
@@ -1465,7 +1461,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             // Progress settings are saved here and restored in the finally block, so a caller's
             // prefix and percent window stay as they were after this nested read.
             string priorProgressMessagePrefix = m_progressMessagePrefix;
-            int priorPercentEend = m_lowerLevelAlgorithm_PercentEnd;
+            int priorPercentEnd = m_lowerLevelAlgorithm_PercentEnd;
             int priorPercentStart = m_lowerLevelAlgorithm_PercentStart;
 
             try
@@ -1671,7 +1667,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 m_progressMessagePrefix = priorProgressMessagePrefix;
                 m_lowerLevelAlgorithm_PercentStart = priorPercentStart;
-                m_lowerLevelAlgorithm_PercentEnd = priorPercentEend;
+                m_lowerLevelAlgorithm_PercentEnd = priorPercentEnd;
             }
         }
 
@@ -1692,10 +1688,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             IImsUnitConverter converter = m_msScanInfoAccess.FrameUnitConverter(frameNumArray);
 
-            bool gibberish;
+            bool fileHasTrapPressure;
 
-            IExtractDetailsMsSpec details = MakeMsSpecDetails(frameNumArray, converter, abundMeasure, out maxDtBins, out gibberish);
-            return details;
+            return MakeMsSpecDetails(frameNumArray, converter, abundMeasure, out maxDtBins, out fileHasTrapPressure);
         }
 
         /// <summary>
@@ -1806,11 +1801,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
             // Validate that some settings are consistent for this set of frames
             IImsFrameMethod method1 = m_frameMethData[methodsGathered[0]];
-            string driftGas = string.Empty;
+            string muxSequence = string.Empty;
             // This field holds the multiplex sequence, and only for PRBS multiplexed gating.
             if (method1.ImsGateMode == ImsGateMode.MuxPrbs && !string.IsNullOrWhiteSpace(method1.ImsMuxSequence))
             {
-                driftGas = method1.ImsMuxSequence;
+                muxSequence = method1.ImsMuxSequence;
             }
             double minDtBinWidth = method1.FrameDtPeriod;
             double frameMsXBinWidth = method1.FrameMsXPeriod;
@@ -1844,7 +1839,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             imsFrameInfo.FrameUnitConverterValue = converter;
             imsFrameInfo.FrameBinRecordValue = recordOne;
             imsFrameInfo.FrameMethodValue = method1;
-            imsFrameInfo.MuxSequenceValue = driftGas;
+            imsFrameInfo.MuxSequenceValue = muxSequence;
             if (countOfFrames > 0)
             {
                 imsFrameInfo.DriftFieldValue = field / countOfFrames;
@@ -2272,8 +2267,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 List<IDoubleRange> mzRanges = new List<IDoubleRange>();
                 foreach (double mz in precursorMzList)
                 {
-                    double storeMz = (double)mz;
-                    mzRanges.Add(new DoubleCwRange(storeMz, storeMz, storeMz, MidacUnits.MassToCharge));
+                    mzRanges.Add(new DoubleCwRange(mz, mz, mz, MidacUnits.MassToCharge));
                 }
                 mzRanges.AddRange(precursorMzRangeList);
 
@@ -2305,8 +2299,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 summaries.AcqTimeRanges = new IDoubleRange[] { temp };
             }
             // The out value returned is one less than the largest per-frame drift count.
-            int maxBins = maxNonTfsDtBins - 1;
-            maxNonTfsDtBins = maxBins;
+            maxNonTfsDtBins -= 1;
 
             // Cache the extraction details.  The details objects are mutable.  They will
             // be returned to callers potentially.  Cache a clone.
@@ -2578,8 +2571,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     switch (resultDimension)
                     {
                         case ImsDimension.AcqTime:
-                            IIms2DSlice returnSlice = GetChromatogram(resultRange, orthoRange1Clone, orthoRange2Clone, instCurveType, abundMeasure, dataFilters, ref histogram);
-                            return returnSlice;
+                            return GetChromatogram(resultRange, orthoRange1Clone, orthoRange2Clone, instCurveType, abundMeasure, dataFilters, ref histogram);
                         case ImsDimension.DriftTime:
                         case ImsDimension.Mass:
                         default:
@@ -3214,7 +3206,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     massBinRange, massRangeSpansFile, instCurveType, abundMeasure, dataFilters, ref histogram);
             }
             return GetSingleFragChromatogram(xRange, driftBinIdxRange, driftRangeSpansFile,
-                massBinRange, massRangeSpansFile, instCurveType, abundMeasure, dataFilters, ref histogram); ;
+                massBinRange, massRangeSpansFile, instCurveType, abundMeasure, dataFilters, ref histogram);
         }
 
         IIms2DSlice GetSingleFragChromatogram(IDoubleRange xRange, IIntRange driftBinIdxRange, bool dtRangeSpansFile,
@@ -3437,10 +3429,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // Check first few cycles until we know cycle composition
                 int firstFrameNum = filteredFrameNumberList[0];
                 int lastFrameNum = filteredFrameNumberList[filteredFrameNumberList.Count - 1];
-                int firstCycleSampleSpecIdx = -1;
-                List<int> firstCycleLoFragSpecIds = new List<int>();
+                int templateCycleNumber = -1;
+                List<int> templateCycleFrameNums = new List<int>();
                 int lastCycleNumber = -1;
-                List<int> currentCycleLoFragSpecIds = new List<int>();
+                List<int> currentCycleFrameNums = new List<int>();
                 // Walk frames until a cycle with at least four frames is seen, keeping the longest
                 // cycle so far as the template. That template then defines the experiment slots
                 // every later cycle is mapped onto.
@@ -3458,24 +3450,24 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     }
                     if (cycleNum == lastCycleNumber)
                     {
-                        currentCycleLoFragSpecIds.Add(frameNum);
+                        currentCycleFrameNums.Add(frameNum);
                     }
                     else
                     {
                         // Only a strictly longer cycle replaces the template. Among cycles of
                         // equal length, the earliest one wins.
-                        if (currentCycleLoFragSpecIds.Count > firstCycleLoFragSpecIds.Count)
+                        if (currentCycleFrameNums.Count > templateCycleFrameNums.Count)
                         {
                             // Use longest cycle so we don't drop anything accidentally
-                            firstCycleLoFragSpecIds.Clear();
-                            firstCycleLoFragSpecIds.AddRange(currentCycleLoFragSpecIds);
-                            firstCycleSampleSpecIdx = lastCycleNumber;
+                            templateCycleFrameNums.Clear();
+                            templateCycleFrameNums.AddRange(currentCycleFrameNums);
+                            templateCycleNumber = lastCycleNumber;
                         }
 
-                        currentCycleLoFragSpecIds.Clear();
-                        currentCycleLoFragSpecIds.Add(frameNum);
+                        currentCycleFrameNums.Clear();
+                        currentCycleFrameNums.Add(frameNum);
                         lastCycleNumber = cycleNum;
-                        if (firstCycleLoFragSpecIds.Count >= 4)
+                        if (templateCycleFrameNums.Count >= 4)
                         {
                             break;
                         }
@@ -3483,11 +3475,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     // If the range ends before any cycle boundary is crossed, the one partial
                     // cycle seen becomes the template, so there is always at least one slot when
                     // any frame qualified.
-                    if (frameNum == lastFrameNum && firstCycleSampleSpecIdx < 0 && currentCycleLoFragSpecIds.Count > 0)
+                    if (frameNum == lastFrameNum && templateCycleNumber < 0 && currentCycleFrameNums.Count > 0)
                     {
-                        firstCycleSampleSpecIdx = lastCycleNumber;
-                        firstCycleLoFragSpecIds.Clear();
-                        firstCycleLoFragSpecIds.AddRange(currentCycleLoFragSpecIds);
+                        templateCycleNumber = lastCycleNumber;
+                        templateCycleFrameNums.Clear();
+                        templateCycleFrameNums.AddRange(currentCycleFrameNums);
                     }
                 }
 
@@ -3497,7 +3489,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 int prevHiFragMethodId = -1;
                 bool highFragIsFixedEnergy = true;
                 List<float> highFragFixedEnergies = new List<float>();
-                foreach (int frameNum in firstCycleLoFragSpecIds)
+                foreach (int frameNum in templateCycleFrameNums)
                 {
                     short frameIndex = m_frameBinData.FrameIdFromFrameNumber((short)frameNum);
                     IImsFrameBinRecord record = m_frameBinData[frameIndex];
@@ -3698,12 +3690,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
                 frameNumsReadList.Sort();
 
-                bool[] haveCurveForThisMethod = new bool[sampleCycleExpMethodIds.Count];
+                bool[] isLowFragSlot = new bool[sampleCycleExpMethodIds.Count];
                 for (int i = 0; i < sampleCycleExpMethodIds.Count; i++)
                 {
                     // true marks low-fragmentation slots. The low curve is built from these and
                     // the high curve from the rest.
-                    haveCurveForThisMethod[i] = sampleCycleExpMethodIds[i].FragmentationClass == MidacLib.FragmentationClass.LowFrag;
+                    isLowFragSlot[i] = sampleCycleExpMethodIds[i].FragmentationClass == MidacLib.FragmentationClass.LowFrag;
                 }
 
                 // Produce one or both X-axis arrays and Y-axis arrays
@@ -3717,9 +3709,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // filling where the slot was empty.
                 if (lowFragFrameCount == 1)
                 {
-                    for (int expIndex = 0; expIndex < haveCurveForThisMethod.Length; expIndex++)
+                    for (int expIndex = 0; expIndex < isLowFragSlot.Length; expIndex++)
                     {
-                        if (haveCurveForThisMethod[expIndex])
+                        if (isLowFragSlot[expIndex])
                         {
                             List<double> useXArray = new List<double>();
                             List<int> cycleLookupList = cycleToIdxArray[expIndex];
@@ -3734,9 +3726,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 {
                                     // Need to get X value from partner frag
                                     int xVal = 0;
-                                    for (int otherExpIndex = 0; otherExpIndex < haveCurveForThisMethod.Length; otherExpIndex++)
+                                    for (int otherExpIndex = 0; otherExpIndex < isLowFragSlot.Length; otherExpIndex++)
                                     {
-                                        if (!haveCurveForThisMethod[otherExpIndex])
+                                        if (!isLowFragSlot[otherExpIndex])
                                         {
                                             xVal = cycleToIdxArray[otherExpIndex][dataPt];
                                             break;
@@ -3766,9 +3758,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     // number of low slots, even when some are empty.
                     List<List<int>> cycleLookupSubList = new List<List<int>>();
                     List<float[]> dataMatrixSubList = new List<float[]>();
-                    for (int expIndex = 0; expIndex < haveCurveForThisMethod.Length; expIndex++)
+                    for (int expIndex = 0; expIndex < isLowFragSlot.Length; expIndex++)
                     {
-                        if (haveCurveForThisMethod[expIndex])
+                        if (isLowFragSlot[expIndex])
                         {
                             cycleLookupSubList.Add(cycleToIdxArray[expIndex]);
                             dataMatrixSubList.Add(dataMatrix[expIndex]);
@@ -3780,7 +3772,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     for (int dataIndex = 0; dataIndex < dataPointCount; dataIndex++)
                     {
                         int minFrame = int.MaxValue;
-                        float minAbund = 0;
+                        float abundSum = 0;
                         for (int cycleExpIndex = 0; cycleExpIndex < cycleLookupSubList.Count; cycleExpIndex++)
                         {
                             int frameNum = cycleLookupSubList[cycleExpIndex][dataIndex];
@@ -3790,7 +3782,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 {
                                     minFrame = frameNum;
                                 }
-                                minAbund += dataMatrixSubList[cycleExpIndex][dataIndex];
+                                abundSum += dataMatrixSubList[cycleExpIndex][dataIndex];
                             }
                         }
 
@@ -3800,15 +3792,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                             // For example, two low slots with abundances 40 and 60 give 50. If
                             // only one slot is present with 40, the result is 20, because the
                             // divisor is the slot count, not the number present.
-                            newYList.Add(minAbund / lowFragFrameCount);
+                            newYList.Add(abundSum / lowFragFrameCount);
                         }
                         else
                         {
                             // Need to get X value from partner frag
                             int xVal = 0;
-                            for (int otherCycleExpIndex = 0; otherCycleExpIndex < haveCurveForThisMethod.Length; otherCycleExpIndex++)
+                            for (int otherCycleExpIndex = 0; otherCycleExpIndex < isLowFragSlot.Length; otherCycleExpIndex++)
                             {
-                                if (!haveCurveForThisMethod[otherCycleExpIndex])
+                                if (!isLowFragSlot[otherCycleExpIndex])
                                 {
                                     xVal = cycleToIdxArray[otherCycleExpIndex][dataIndex];
                                     break;
@@ -3835,9 +3827,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // the opposite direction.
                 if (highFragFrameCount == 1)
                 {
-                    for (int expIndex = 0; expIndex < haveCurveForThisMethod.Length; expIndex++)
+                    for (int expIndex = 0; expIndex < isLowFragSlot.Length; expIndex++)
                     {
-                        if (!haveCurveForThisMethod[expIndex])
+                        if (!isLowFragSlot[expIndex])
                         {
                             List<double> useXArray = new List<double>();
                             List<int> cycleLookupList = cycleToIdxArray[expIndex];
@@ -3852,9 +3844,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 {
                                     // Need to get X value from partner frag
                                     int xVal = 0;
-                                    for (int otherExpIndex = 0; otherExpIndex < haveCurveForThisMethod.Length; otherExpIndex++)
+                                    for (int otherExpIndex = 0; otherExpIndex < isLowFragSlot.Length; otherExpIndex++)
                                     {
-                                        if (haveCurveForThisMethod[otherExpIndex])
+                                        if (isLowFragSlot[otherExpIndex])
                                         {
                                             xVal = cycleToIdxArray[otherExpIndex][dataPt];
                                             break;
@@ -3881,9 +3873,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 {
                     List<List<int>> cycleLookupSubList = new List<List<int>>();
                     List<float[]> dataMatrixSubList = new List<float[]>();
-                    for (int matrixIndex = 0; matrixIndex < haveCurveForThisMethod.Length; matrixIndex++)
+                    for (int matrixIndex = 0; matrixIndex < isLowFragSlot.Length; matrixIndex++)
                     {
-                        if (!haveCurveForThisMethod[matrixIndex])
+                        if (!isLowFragSlot[matrixIndex])
                         {
                             cycleLookupSubList.Add(cycleToIdxArray[matrixIndex]);
                             dataMatrixSubList.Add(dataMatrix[matrixIndex]);
@@ -3895,7 +3887,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     for (int dataIndex = 0; dataIndex < dataPointCount; dataIndex++)
                     {
                         int minFrame = int.MaxValue;
-                        float minAbund = 0;
+                        float abundSum = 0;
                         for (int cycleExpIndex = 0; cycleExpIndex < cycleLookupSubList.Count; cycleExpIndex++)
                         {
                             int frameNum = cycleLookupSubList[cycleExpIndex][dataIndex];
@@ -3905,22 +3897,22 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                                 {
                                     minFrame = frameNum;
                                 }
-                                minAbund += dataMatrixSubList[cycleExpIndex][dataIndex];
+                                abundSum += dataMatrixSubList[cycleExpIndex][dataIndex];
                             }
                         }
 
                         if (minFrame < int.MaxValue)
                         {
                             newXList.Add((double)minFrame);
-                            newYList.Add(minAbund / highFragFrameCount);
+                            newYList.Add(abundSum / highFragFrameCount);
                         }
                         else
                         {
                             // Need to get X value from partner frag
                             int xVal = 0;
-                            for (int otherCycleExpIndex = 0; otherCycleExpIndex < haveCurveForThisMethod.Length; otherCycleExpIndex++)
+                            for (int otherCycleExpIndex = 0; otherCycleExpIndex < isLowFragSlot.Length; otherCycleExpIndex++)
                             {
-                                if (haveCurveForThisMethod[otherCycleExpIndex])
+                                if (isLowFragSlot[otherCycleExpIndex])
                                 {
                                     xVal = cycleToIdxArray[otherCycleExpIndex][dataIndex];
                                     break;
@@ -4413,8 +4405,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         {
             short frameIdx = m_frameBinData.FrameIdFromFrameNumber(frameNum);
             IImsFrameBinRecord frameRecord = m_frameBinData[frameIdx];
-            IMsScanBinRecord binRecord = frameRecord.ScanRecordByBin(0);
-            return binRecord;
+            return frameRecord.ScanRecordByBin(0);
         }
 
         List<IMsScanBinRecord> FrameScanBinRecords(int frameNum, IIntRange driftBinRange)
@@ -4827,8 +4818,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                         IMsScanBinRecord binRecord = frameRecord.ScanRecordByBin(binNum);
                         if (!massRangeSpecified)
                         {
-                            AbundanceMeasure useAbundMeasure = abundMeasure;
-                            switch (useAbundMeasure)
+                            switch (abundMeasure)
                             {
                                 case AbundanceMeasure.Max:
                                     data = binRecord.BaseAbund;
