@@ -135,8 +135,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             // restored at once, so other uses still raise it.
             var contentsReader = new ContentsXmlReader(dataFilePath);
 #pragma warning restore 0618
-            IMsScanInfoAccess scanAccessor = new MsScanInfoAccess(contentsReader);
-            return scanAccessor;
+            return new MsScanInfoAccess(contentsReader);
         }
 
         /// <summary>
@@ -186,8 +185,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             // state.
             var contentsReader = new ContentsXmlReader(dataFilePath);
 #pragma warning restore 0618
-            ITofMassCalReader massCalReader = new TofMassCalReader(contentsReader);
-            return massCalReader;
+            return new TofMassCalReader(contentsReader);
         }
 
         /// <summary>

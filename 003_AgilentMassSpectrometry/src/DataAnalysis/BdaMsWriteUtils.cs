@@ -265,7 +265,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
             // None writes each array on its own, Rle handles a two-array mass/abundance spectrum,
             // and every other scheme joins all arrays into one block before compressing.
-            CompressionScheme cs = (CompressionScheme)(spectrumFormat.CompressionScheme);
+            CompressionScheme cs = spectrumFormat.CompressionScheme;
             if (cs == CompressionScheme.None)
             {
                 {
@@ -389,7 +389,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 {
                     // Format is for a specific point of the spectrum (all data arrays of that point, AKA the Format)
                     // Data array is contiguous list of values for that point
-                    IMsValueFmt valuesFormat1 = spectrumFormat.PointValueFmt(i);
+                    IMsValueFmt valueFormat = spectrumFormat.PointValueFmt(i);
 
                     // Grab the array of data values for that point values format
                     object dataArray  = pointArrays[i];
@@ -397,15 +397,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     {
                         // Get the array to write out
                         Array arrayToWrite = GetDataArrayForStartAndDelta(dataArray,
-                                                                         valuesFormat1.FileValueDataType,
-                                                                         valuesFormat1.StorageScheme);
+                                                                         valueFormat.FileValueDataType,
+                                                                         valueFormat.StorageScheme);
                         if (arrayToWrite == null)
                         {
                             throw new ArgumentException(BaseUtilities.GetResourceString("ValueNotAnArray", true));
                         }
 
                         // Get count of bytes in the processed array
-                        int processedArrayBytes = GetByteCount(arrayToWrite.Length, valuesFormat1.FileValueDataType);
+                        int processedArrayBytes = GetByteCount(arrayToWrite.Length, valueFormat.FileValueDataType);
 
 
                         // Add the processed data array, the processed data array byte count, and the bytes to the cumulative totals
@@ -414,7 +414,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                         totalBytesToProcess += processedArrayBytes;
 
                         // Return the uncompressed byte count
-                        int localPointCt = GetPointCount(arrayToWrite, valuesFormat1.StorageScheme);
+                        int localPointCt = GetPointCount(arrayToWrite, valueFormat.StorageScheme);
                         if (localPointCt > pointCountWritten)
                             pointCountWritten = localPointCt;
                     } // end of if non-null data array
@@ -756,7 +756,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             const int st2Number = 2;
 
             // Path delimiter used in accessing nodes in the default cal file
-            string pathDelimiter = Convert.ToString(@"//", CultureInfo.InvariantCulture);
+            string pathDelimiter = @"//";
 
             // To create the default calibration file, you need to
             // already have a data file path with the
@@ -921,15 +921,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     }
                     break;
                 case DataFileValueDataType.Int16:
-                    var shortArray1 = (short[]) dataArray;
-                    var shortArray2 = new short[2];
-                    if (shortArray1 != null)
+                    var shortDataArray = (short[]) dataArray;
+                    var shortArray = new short[2];
+                    if (shortDataArray != null)
                     {
-                        shortArray2[0] = shortArray1[0];
+                        shortArray[0] = shortDataArray[0];
                         // The difference is narrowed back to short, so a step outside the Int16
                         // range wraps around.
-                        shortArray2[1] = (short) (shortArray1[1] - shortArray1[0]);
-                        dataArrayObj = shortArray2;
+                        shortArray[1] = (short) (shortDataArray[1] - shortDataArray[0]);
+                        dataArrayObj = shortArray;
                     }
                     else
                     {
@@ -1081,8 +1081,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         // Returns the data as an array to be written for the given file value type
         protected virtual Array GetDataArrayForFileDataValueType(Object dataArray, DataFileValueDataType dataType)
         {
-            Array valueArray = dataArray as Array;
-            return valueArray;
+            return dataArray as Array;
         }
 
 

@@ -11,7 +11,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             return range == null ? "none" : string.Format("{0:F7}~{1:F7}", range.Start, range.End);
         }
 
-        private static string RangeString2(IRange range)
+        private static string RangeCsvString(IRange range)
         {
             return range == null ? "none" : string.Format("{0:F7},{1:F7}", range.Start, range.End);
         }

@@ -250,19 +250,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             // ChromatogramType
             writer.WriteLine("ChromType,{0}", originalFilter.ChromatogramType.ToString());
             // CollisionEnergy
-            writer.WriteLine("CollisionEnergy,{0}", RangeString2(originalFilter.CollisionEnergy));
+            writer.WriteLine("CollisionEnergy,{0}", RangeCsvString(originalFilter.CollisionEnergy));
             // CompensationField
-            writer.WriteLine("CompensationField,{0}", RangeString2(originalFilter.CompensationField));
+            writer.WriteLine("CompensationField,{0}", RangeCsvString(originalFilter.CompensationField));
             // DesiredMSStorageType
             writer.WriteLine("DesiredMSStorageType,{0}", originalFilter.DesiredMSStorageType.ToString());
             // DispersionField
-            writer.WriteLine("DispersionField,{0}", RangeString2(originalFilter.DispersionField));
+            writer.WriteLine("DispersionField,{0}", RangeCsvString(originalFilter.DispersionField));
             // DoCycleSum
             writer.WriteLine("DoCycleSum,{0}", originalFilter.DoCycleSum.ToString());
             // ExtractOneChromatogramPerScanSegment
             writer.WriteLine("ExtractOneChromPerScanSegment,{0}", originalFilter.ExtractOneChromatogramPerScanSegment.ToString());
             // FragmentorVoltage
-            writer.WriteLine("FragmentorVoltage,{0}", RangeString2(originalFilter.FragmentorVoltage));
+            writer.WriteLine("FragmentorVoltage,{0}", RangeCsvString(originalFilter.FragmentorVoltage));
             // IonPolarityFilter
             writer.WriteLine("IonPolarity,{0}", originalFilter.IonPolarityFilter.ToString());
             // MsLevelFilter
@@ -270,9 +270,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             // MSScanTypeFilter
             writer.WriteLine("MSScanType,{0}", originalFilter.MSScanTypeFilter.ToString());
             // ScanRange
-            writer.WriteLine("ScanRange,{0}", RangeString2(originalFilter.ScanRange));
+            writer.WriteLine("ScanRange,{0}", RangeCsvString(originalFilter.ScanRange));
             // ScanSegmentNumber
-            writer.WriteLine("ScanSegmentNumber,{0}", RangeString2(originalFilter.ScanSegmentNumber));
+            writer.WriteLine("ScanSegmentNumber,{0}", RangeCsvString(originalFilter.ScanSegmentNumber));
 
             // MzOfInterestFilter
             IRange[] ranges = originalFilter.MzOfInterestFilter;
@@ -286,7 +286,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 {
                     // Row labels here differ in spelling from the result section, and comparisons
                     // of these files depend on the exact text.
-                    writer.WriteLine("MzOFInterest[{0}],{1}", i, RangeString2(ranges[i]));
+                    writer.WriteLine("MzOFInterest[{0}],{1}", i, RangeCsvString(ranges[i]));
                 }
             }
 
@@ -300,7 +300,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 for (int i = 0; i < ranges.Length; ++i)
                 {
-                    writer.WriteLine("IncludeMassRanges[{0}],{1}", i, RangeString2(ranges[i]));
+                    writer.WriteLine("IncludeMassRanges[{0}],{1}", i, RangeCsvString(ranges[i]));
                 }
             }
 
@@ -313,7 +313,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 for (int i = 0; i < excludeRanges.Length; ++i)
                 {
-                    writer.WriteLine("ExcludeRanges[{0}],{1}", i, RangeString2(excludeRanges[i]));
+                    writer.WriteLine("ExcludeRanges[{0}],{1}", i, RangeCsvString(excludeRanges[i]));
                 }
             }
 
@@ -347,7 +347,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 for (int i = 0; i < ranges.Length; ++i)
                 {
-                    writer.WriteLine("MzOfInterest[{0}],{1}", i, RangeString2(ranges[i]));
+                    writer.WriteLine("MzOfInterest[{0}],{1}", i, RangeCsvString(ranges[i]));
                 }
             }
 
@@ -361,7 +361,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             {
                 for (int i = 0; i < ranges.Length; ++i)
                 {
-                    writer.WriteLine("MeasuredMassRange[{0}],{1}", i, RangeString2(ranges[i]) );
+                    writer.WriteLine("MeasuredMassRange[{0}],{1}", i, RangeCsvString(ranges[i]) );
                 }
             }
 

@@ -272,7 +272,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             double[] dCoeff = new double[nCoeff];
             for (int i = 0; i < nCoeff; ++i)
             {
-              dCoeff[i] = (double)calValues[i + 2];
+              dCoeff[i] = calValues[i + 2];
             }
 
             stepPoly.Coefficients = dCoeff;

@@ -259,10 +259,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             /// <summary>
             /// SetMinMassBin.
             /// </summary>
-            /// <param name="binNumbeer"></param>
-            public void SetMinMassBin(int binNumbeer)
+            /// <param name="binNumber"></param>
+            public void SetMinMassBin(int binNumber)
             {
-                m_minMassBin = binNumbeer;
+                m_minMassBin = binNumber;
             }
 
             /// <summary>

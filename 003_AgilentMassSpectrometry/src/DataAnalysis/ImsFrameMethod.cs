@@ -477,9 +477,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 		/// </summary>
 		IImsFrameMethod IImsFrameMethod.Clone ()
 		{
-			// The cast always succeeds here, so the clone goes through CopyFrom and gets its own
-			// copies of the ramp endpoints.
-			return new ImsFrameMethod (this as ImsFrameMethod);
+			// The clone goes through CopyFrom and gets its own copies of the ramp endpoints.
+			return new ImsFrameMethod (this);
 		}
 
 		
@@ -516,9 +515,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 			// The gain mode is treated as a set of flags, so any mode carrying either the HiLow or
 			// the DualGain bit needs both the delta and the ratio. For example, a combined value
 			// with only the DualGain bit set still needs both.
-			bool errorIfGreater = (((int)m_detectorGainMode & (int)TofMsProcessingMode.HiLow) > 0) ||
+			bool needsGainDeltaAndRatio = (((int)m_detectorGainMode & (int)TofMsProcessingMode.HiLow) > 0) ||
 				(((int)m_detectorGainMode & (int)TofMsProcessingMode.DualGain) > 0);
-			if (errorIfGreater) {
+			if (needsGainDeltaAndRatio) {
 				// Only NaN counts as missing here; no range is enforced on either value.
 				if (double.IsNaN (m_detectorGainDeltaTo) || double.IsNaN (m_detectorGainRatio)) {
 					validationMessage = "Detector delta To and gain must be specified for HiLow or DualGain modes";

@@ -317,9 +317,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         /// </summary>
         IImsUnits IImsUnits.Clone()
         {
-            IImsUnits newClone = new ImsUnitSet(this);
-
-            return newClone;
+            return new ImsUnitSet(this);
         }
 
         /// <summary>
