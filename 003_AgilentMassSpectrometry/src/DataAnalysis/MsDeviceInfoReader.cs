@@ -77,13 +77,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         private DeviceType GetMsDeviceInfo(IBDADataAccess dataAccess)
         {
             DeviceType deviceType = DeviceType.None;
-            BDADataAccess bdaDataAcess = dataAccess as BDADataAccess;
+            BDADataAccess bdaDataAccess = dataAccess as BDADataAccess;
             // Any other implementation of IBDADataAccess yields None, which also skips the TOF
             // configuration read in Read.
-            if (bdaDataAcess == null)
+            if (bdaDataAccess == null)
                 return deviceType;
 
-            DataTable deviceTable = bdaDataAcess.GetDeviceTable();
+            DataTable deviceTable = bdaDataAccess.GetDeviceTable();
 
             object value;
             DeviceType type;

@@ -38,9 +38,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
             MsFileModificationReadiness readiness = MsFileModificationReadiness.Unknown;
 
-            MsFileModificationActions localAction = action;
-
-            switch (localAction)
+            switch (action)
             {
                 case MsFileModificationActions.None:
                     message = "No action requested";
@@ -85,9 +83,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 RestoreOriginalParameters parms;
                 PrepRestoreOriginals(dataFilePath, logWriter, out parms);
 
-                bool result = DoRestoreOriginalFiles(parms, logWriter);
-
-                return result;
+                return DoRestoreOriginalFiles(parms, logWriter);
             }
             finally
             {
@@ -248,8 +244,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
         public static IFileActionLogWriter GetLogWriter(string dataFilePath, string logFileName)
         {
-            IFileActionLogWriter writer = new FileActionLogWriter(dataFilePath, logFileName);
-            return writer;
+            return new FileActionLogWriter(dataFilePath, logFileName);
         }
         //
         // Support routines
@@ -693,20 +688,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             double bestDiff = double.MaxValue;
             foreach (FileInfo file in files)
             {
-                DateTime ct = file.LastWriteTime;
+                DateTime writeTime = file.LastWriteTime;
 
-                var fromEarliestToNow = ct.Subtract(earliestAllowedTime);
-                var fromNowToMsScanFile = ct.Subtract(baseTimeStamp);
+                var sinceEarliestAllowed = writeTime.Subtract(earliestAllowedTime);
+                var sinceMsScanBackup = writeTime.Subtract(baseTimeStamp);
 
                 // Both bounds are inclusive. A file exactly 60 s after the MSScan backup is still
                 // considered.
-                bool considerFile = (fromEarliestToNow.TotalSeconds >= 0)
+                bool considerFile = (sinceEarliestAllowed.TotalSeconds >= 0)
                                     &&
-                                    (fromNowToMsScanFile.TotalSeconds <= 60);
+                                    (sinceMsScanBackup.TotalSeconds <= 60);
 
                 if (considerFile)
                 {
-                    var timeDiff = fromNowToMsScanFile.TotalMilliseconds;
+                    var timeDiff = sinceMsScanBackup.TotalMilliseconds;
                     var absDiff = System.Math.Abs(timeDiff);
                     if (absDiff < bestDiff)
                     {

@@ -29,10 +29,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis
     }
 
     /// <summary>
-    /// The cast selects the base copy constructor, which deep-copies every stored range.
+    /// Uses the base copy constructor, which deep-copies every stored range.
     /// </summary>
     public ExtractDetailsMsChrom(ExtractDetailsMsChrom src)
-      : base((MIDAC.MsDetailAndFilterBase)src)
+      : base(src)
     {
       Init();
     }
@@ -247,10 +247,10 @@ namespace Agilent.MassSpectrometry.MIDAC
     }
 
     /// <summary>
-    /// The cast selects the base copy constructor for a deep copy.
+    /// Uses the base copy constructor for a deep copy.
     /// </summary>
     public ExtractFiltersMsChrom(ExtractFiltersMsChrom src)
-      : base((MsDetailAndFilterBase)src)
+      : base(src)
     {
       Init();
     }

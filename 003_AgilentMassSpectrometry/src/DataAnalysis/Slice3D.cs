@@ -21,20 +21,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         /// Maps a caller's X bin index to its position in m_iterList and m_metricList; both lists
         /// always share that position.
         /// </summary>
-        private Dictionary<int, int> m_VIdxRIdxDit;
+        private Dictionary<int, int> m_binToListIdx;
         private List<IRlzArrayIterator> m_iterList;
         private List<RlzArrayMetricsL> m_metricList;
         private List<IImsFrameCycleInfo> m_frameCycleList;
 
-        public Slice3D(int maxIteridx)
+        public Slice3D(int maxIterIdx)
         {
             m_abundRange = null;
             m_bookmark = null;
             m_histogram = null;
-            m_maxIterIdx = maxIteridx;
+            m_maxIterIdx = maxIterIdx;
             m_fileInfo = null;
             m_frameInfo = null;
-            m_VIdxRIdxDit = new Dictionary<int, int>();
+            m_binToListIdx = new Dictionary<int, int>();
             m_iterList = new List<IRlzArrayIterator>();
             m_metricList = new List<RlzArrayMetricsL>();
             m_frameCycleList = null;
@@ -65,9 +65,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             }
 
             Int32 listIdx = 0;
-            if( m_VIdxRIdxDit.ContainsKey(idx) )
+            if( m_binToListIdx.ContainsKey(idx) )
             {
-                listIdx = m_VIdxRIdxDit[idx];
+                listIdx = m_binToListIdx[idx];
                 m_iterList[listIdx] = iter;
                 m_metricList[listIdx] = metrics;
             }
@@ -76,7 +76,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // The new entry's position is the current list count, taken before the Add calls
                 // so the map points at the item about to be appended.
                 listIdx = m_iterList.Count;
-                m_VIdxRIdxDit.Add(idx, listIdx);
+                m_binToListIdx.Add(idx, listIdx);
                 m_iterList.Add(iter);
                 m_metricList.Add(metrics);
             }
@@ -94,7 +94,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         IImsFrameInfo IIms3DSlice.ImsFrameInfo { get { return m_frameInfo; } }
 
         /// <summary>
-        /// Returns the constructor's maxIteridx. Since that index is itself accepted by
+        /// Returns the constructor's maxIterIdx. Since that index is itself accepted by
         /// SetIteratorData, the count may be one less than the number of usable bins.
         /// </summary>
         Int32 IIms3DSlice.XBinCount { get { return m_maxIterIdx; } }
@@ -104,18 +104,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         /// </summary>
         IRlzArrayIterator IIms3DSlice.SpecIterator(int xIdx)
         {
-            if (m_VIdxRIdxDit.ContainsKey(xIdx))
+            if (m_binToListIdx.ContainsKey(xIdx))
             {
-                return m_iterList[m_VIdxRIdxDit[xIdx]];
+                return m_iterList[m_binToListIdx[xIdx]];
             }
             else return null;
         }
 
         RlzArrayMetrics IIms3DSlice.SpecMetrics(int xIdx)
         {
-            if (m_VIdxRIdxDit.ContainsKey(xIdx))
+            if (m_binToListIdx.ContainsKey(xIdx))
             {
-                return m_metricList[m_VIdxRIdxDit[xIdx]];
+                return m_metricList[m_binToListIdx[xIdx]];
             }
             else return null;
         }

@@ -288,26 +288,26 @@ namespace Agilent.MassSpectrometry.DataAnalysis
             if (it.MoveNext())
             {
 
-                XPathNavigator nav1 = it.Current;
+                XPathNavigator contentsNode = it.Current;
 
                 // A missing element gives a null node and a NullReferenceException, which
                 // ReadModelFile rethrows without retrying.
-                XPathNavigator currentNode = nav1.SelectSingleNode("Version");
+                XPathNavigator currentNode = contentsNode.SelectSingleNode("Version");
                 fileVersion = currentNode.ValueAsDouble;
                 // so far there's only v1.0, so no checks are being done here.
 
-                currentNode = nav1.SelectSingleNode("ModelType");
+                currentNode = contentsNode.SelectSingleNode("ModelType");
                 // The stored integer is narrowed through byte before the enum cast, so values
                 // above 255 wrap around.
                 modelType = (TimeShiftModelType)((byte)currentNode.ValueAsInt);
 
-                currentNode = nav1.SelectSingleNode("ModelRangeMin");
+                currentNode = contentsNode.SelectSingleNode("ModelRangeMin");
                 minimumTimeShift = currentNode.ValueAsDouble;
 
-                currentNode = nav1.SelectSingleNode("ModelRangeMax");
+                currentNode = contentsNode.SelectSingleNode("ModelRangeMax");
                 maximumTimeShift = currentNode.ValueAsDouble;
 
-                currentNode = nav1.SelectSingleNode("Coefficients");
+                currentNode = contentsNode.SelectSingleNode("Coefficients");
                 string nString = currentNode.GetAttribute("n", String.Empty);
                 // The "n" attribute is required; a missing or non-integer value fails the read.
                 if (!Int32.TryParse(nString, out coefficientCount))
@@ -366,9 +366,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                     ITimeShiftModel curModel = TimeShiftModelCreator.CreateModel(modelParms);
                     readModel = curModel;
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    throw new Exception("Can't create TimeShiftModel - " + ex2.Message, ex2);
+                    throw new Exception("Can't create TimeShiftModel - " + ex.Message, ex);
                 }
             }
 
@@ -434,14 +434,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis
                 // its array from it and rejects indexes outside it.
                 writer.WriteAttributeString("n", coefficients.Count.ToString());
                 int i;
-                string nString;
+                string elementName;
                 for (i = 0; i < coefficients.Count; i++)
                 {
                     // The prefix must match C_CoefficientName, which the reader strips to recover
                     // the index.
-                    nString = "C_" + i.ToString();
+                    elementName = C_CoefficientName + i.ToString();
                     modelTypeString = coefficients[i].ToString("R", CultureInfo.InvariantCulture);
-                    writer.WriteElementString(nString, modelTypeString);
+                    writer.WriteElementString(elementName, modelTypeString);
                 }
                 writer.WriteEndElement();
 

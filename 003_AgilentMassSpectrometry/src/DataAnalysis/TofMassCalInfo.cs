@@ -503,9 +503,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis
         private ICoeffSet GetDefaultCoeffSet()
         {
             ITofCalStepTrad calStepTrad = (m_defaultCalibration.GetStep(0) as ITofCalStepTrad);
-            ICoeffSet defCoeffSet = new TradCoeffSet(calStepTrad.A,
-                                                      calStepTrad.To);
-            return defCoeffSet;
+            return new TradCoeffSet(calStepTrad.A, calStepTrad.To);
         }
     }
 
