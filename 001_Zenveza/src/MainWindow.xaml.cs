@@ -143,17 +143,17 @@ namespace Zenveza
 
         private void FillTableFromFolder(string path)
         {
-            string[] pfs, aplfiles;
-            ZenvezaAnalysis.GetAparAplFilesOld(path, out pfs, out aplfiles);
-            // pfs and aplfiles are paired by index: pfs[i] is the parameter file for aplfiles[i].
-            for (int i = 0; i < aplfiles.Length; ++i)
+            string[] parameterFiles, aplFiles;
+            ZenvezaAnalysis.GetAparAplFilesOld(path, out parameterFiles, out aplFiles);
+            // parameterFiles and aplFiles are paired by index: parameterFiles[i] is the parameter file for aplFiles[i].
+            for (int i = 0; i < aplFiles.Length; ++i)
             {
                 // Peak lists whose name contains "secpep", in any letter case, are skipped.
-                if (aplfiles[i].ToLower().Contains("secpep"))
+                if (aplFiles[i].ToLower().Contains("secpep"))
                 {
                     continue;
                 }
-                AddMsmFile(aplfiles[i], pfs[i]);
+                AddMsmFile(aplFiles[i], parameterFiles[i]);
             }
         }
 
@@ -251,8 +251,7 @@ namespace Zenveza
         private void StartButton_OnClick(object sender, RoutedEventArgs e)
         {
             //check parameters from dialog
-            bool check = CheckParams();
-            if (!check)
+            if (!CheckParams())
                 return;
 
             // The controls are disabled before the worker thread starts, so Start cannot be
@@ -261,8 +260,8 @@ namespace Zenveza
             ProgressBar.Visibility = Visibility.Visible;
 
             //start
-            var thread = workThread = new Thread(DoWork);
-            thread.Start();
+            workThread = new Thread(DoWork);
+            workThread.Start();
         }
 
         private void BrowseButton_OnClick(object sender, RoutedEventArgs e)

@@ -141,8 +141,8 @@ namespace ZenvezaCmd {
                             ParameterFiles.Add(defaultParam);
                         }
                     }
-                    var oaZenveza = new SearchFileStandalone();
-                    oaZenveza.Start(NumThreads, PeakListFiles, ParameterFiles, FixedWorkingDir, doProteinSummary, scoreThreshold, Console.WriteLine, Console.Error.WriteLine, true);
+                    var search = new SearchFileStandalone();
+                    search.Start(NumThreads, PeakListFiles, ParameterFiles, FixedWorkingDir, doProteinSummary, scoreThreshold, Console.WriteLine, Console.Error.WriteLine, true);
                 }
             }
         }

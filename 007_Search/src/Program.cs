@@ -13,9 +13,9 @@ namespace Search
     {
         public static void Main(string[] args)
         {
-            ExternalProcess ExternalProcess = new Program();
+            ExternalProcess process = new Program();
             // The build's debug switch is passed along unchanged.
-            ExternalProcess.Run(args, ZenvezaBuildType.debug);
+            process.Run(args, ZenvezaBuildType.debug);
         }
 
         protected override void Function(string[] args)
