@@ -453,8 +453,7 @@ namespace Agilent.MassSpectrometry
         // The time is turned to local before "O" formatting, so a Utc value is written with the
         // local offset, for example 2005-09-21T05:53:39Z written as 2005-09-20T21:53:39-08:00 in a
         // UTC-8 zone.
-        DateTime localTimestamp = m_acquiredTime.ToLocalTime();
-        string tmp = (localTimestamp).ToString("O");
+        string tmp = m_acquiredTime.ToLocalTime().ToString("O");
 
         xmlWriter.WriteComment("Acquisition Time should be in ISO 8601 format, showing the offset from UTC of");
         xmlWriter.WriteComment("the time zone where the data was acquired.  Example \"2005-09-20T21:53:39-08:00\"");
@@ -469,8 +468,8 @@ namespace Agilent.MassSpectrometry
         // value.
         xmlWriter.WriteElementString("LockedMode", m_lockedMode ? "-1" : "0");
 
-        int typeInt = Convert.ToInt32(m_measurementType, CultureInfo.InvariantCulture);
-        tmp = typeInt.ToString(CultureInfo.InvariantCulture);
+        int measurementTypeInt = Convert.ToInt32(m_measurementType, CultureInfo.InvariantCulture);
+        tmp = measurementTypeInt.ToString(CultureInfo.InvariantCulture);
         xmlWriter.WriteComment("MeasurementType 0 - Unknown / 1- Infusion / 2 - Chromatographic");
         xmlWriter.WriteElementString("MeasurementType", tmp);
 
@@ -478,8 +477,8 @@ namespace Agilent.MassSpectrometry
         // back into those same defaults.
         if (m_separationTechnique != SeparationTechnique.Unspecified)
         {
-          int typeInt2 = Convert.ToInt32(m_separationTechnique, CultureInfo.InvariantCulture);
-          tmp = typeInt2.ToString(CultureInfo.InvariantCulture);
+          int separationTechniqueInt = Convert.ToInt32(m_separationTechnique, CultureInfo.InvariantCulture);
+          tmp = separationTechniqueInt.ToString(CultureInfo.InvariantCulture);
           xmlWriter.WriteComment("SeparationTechnique (Unspecified = 0, None = 1, GC  = 2, LC = 3, CE = 4)");
           xmlWriter.WriteElementString("SeparationTechnique", tmp);
         }

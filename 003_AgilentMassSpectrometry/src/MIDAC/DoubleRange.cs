@@ -101,20 +101,20 @@ namespace Agilent.MassSpectrometry.MIDAC
       else
       {
         // copy the array of the second array into a list
-        List<IDoubleRange> IDoubleRangeList = new List<IDoubleRange>(da2);
+        List<IDoubleRange> unmatched = new List<IDoubleRange>(da2);
 
-        foreach (IDoubleRange IDoubleRange1 in da1)
+        foreach (IDoubleRange range1 in da1)
         {
           // find a matching IDoubleRange instance in the list
           bool matched = false;
           // The search runs backwards so RemoveAt does not shift the entries still to be checked.
-          for (int j = IDoubleRangeList.Count - 1; j >= 0; j--)
+          for (int j = unmatched.Count - 1; j >= 0; j--)
           {
-            IDoubleRange IDoubleRange2 = IDoubleRangeList[j];
-            if (EqualRanges(IDoubleRange1, IDoubleRange2))
+            IDoubleRange range2 = unmatched[j];
+            if (EqualRanges(range1, range2))
             {
               matched = true;
-              IDoubleRangeList.RemoveAt(j);
+              unmatched.RemoveAt(j);
               break;
             }
           }

@@ -1,5 +1,3 @@
-using DevType = Agilent.MassSpectrometry.DataAnalysis.DeviceType;
-
 namespace Agilent.MassSpectrometry.MIDAC
 {
   /// <summary>

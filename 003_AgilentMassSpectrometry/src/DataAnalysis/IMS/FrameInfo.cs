@@ -314,17 +314,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
       {
         // Conversion replaces the range through ref, so the field may refer to a new object
         // afterwards.
-        changed |= ((IMidacUnitConverter)converter).Convert(desiredUnits.ChromXUnits, ref m_acqTimeRange);
+        changed |= converter.Convert(desiredUnits.ChromXUnits, ref m_acqTimeRange);
       }
 
       if (m_driftTimeRange != null)
       {
-        changed |= ((IMidacUnitConverter)converter).Convert(desiredUnits.DriftSpecXUnits, ref m_driftTimeRange);
+        changed |= converter.Convert(desiredUnits.DriftSpecXUnits, ref m_driftTimeRange);
       }
 
       if (m_mzRange != null)
       {
-        changed |= ((IMidacUnitConverter)converter).Convert(desiredUnits.MassSpecXUnits, ref m_mzRange);
+        changed |= converter.Convert(desiredUnits.MassSpecXUnits, ref m_mzRange);
       }
 
       return changed;
@@ -483,7 +483,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         if ((null == m_driftBinRange) && (null != m_frameUnitConverter))
         {
           IDoubleRange temp = m_driftTimeRange.Clone();
-          ((IMidacUnitConverter)m_frameUnitConverter).Convert(MidacUnits.DriftBinIndex, ref temp);
+          m_frameUnitConverter.Convert(MidacUnits.DriftBinIndex, ref temp);
           int lo = (int)Math.Floor(temp.Min);
           if (lo < 0)
           {
@@ -584,7 +584,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         }
         // Any units other than frame numbers need the frame unit converter to be set.
         IDoubleRange temp = m_acqTimeRange.Clone();
-        ((IMidacUnitConverter)m_frameUnitConverter).Convert(MidacUnits.FrameNumber, ref temp);
+        m_frameUnitConverter.Convert(MidacUnits.FrameNumber, ref temp);
         return new IntRange((int)Math.Round(temp.Min, 0), (int)Math.Round(temp.Max, 0));
       }
     }
@@ -629,7 +629,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             // whatever units ChangeUnits last set.
             MidacUnits units = m_mzRange.Units;
             m_mzRange = new DoubleRange(m_tofBinRange.Min, m_tofBinRange.Max, MidacUnits.FlightTimeBinIndex);
-            ((IMidacUnitConverter)m_frameUnitConverter).Convert(units, ref m_mzRange);
+            m_frameUnitConverter.Convert(units, ref m_mzRange);
             // Store a copy, not the reference, so later edits to the live bin range still compare
             // as a change and force a rebuild.
             m_lastTofBinRange = m_tofBinRange.Clone();

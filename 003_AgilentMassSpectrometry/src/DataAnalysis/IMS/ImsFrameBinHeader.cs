@@ -30,7 +30,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             m_fileType = FileType.AGILENT_IMS_FRAME_FILE;
             m_checkSum = new byte[64];
             m_fileVersion = 1;
-            m_frameRecordOffset = 76;
+            m_frameRecordOffset = HEADER_SIZE;
         }
 
         #region IImsFrameBinHeader Members

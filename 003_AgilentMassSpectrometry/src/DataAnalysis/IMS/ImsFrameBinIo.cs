@@ -304,7 +304,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 // fixed 64-byte checksum, so CheckSum must be exactly 64 bytes or every later
                 // field is misread.
                 m_binWriter.Write((int) fileHeader.FileType);
-                m_binWriter.Write((byte[]) fileHeader.CheckSum);
+                m_binWriter.Write(fileHeader.CheckSum);
                 m_binWriter.Write(fileHeader.FileVersion);
                 // currentPos marks where the offset field starts, so it can be overwritten once
                 // the true offset is known.
@@ -748,7 +748,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             }
             m_schema.SetHasValues(field, true);
 
-            return (short) val;
+            return val;
         }
 
 

@@ -132,8 +132,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis
 
 					// List necessary for output of methods which doesn't have an Xml branch.
 					if (m_dict.Count > 0) {
-						foreach (KeyValuePair<short, IImsFrameMethod> ple in m_dict) {
-							lstKeys.Add (ple.Key);
+						foreach (KeyValuePair<short, IImsFrameMethod> pair in m_dict) {
+							lstKeys.Add (pair.Key);
 						}
 						// The dictionary gives no order guarantee, so ids are sorted ascending
 						// here. Keys are unique, so there are no ties.

@@ -91,16 +91,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             }
 
             // The extension test ignores case, so ".M" and ".XML" are accepted too.
-            bool isFilePath = (Path.GetExtension(destinationPath).ToLower() == ".m");
+            bool isMethodFolder = (Path.GetExtension(destinationPath).ToLower() == ".m");
             bool isXmlFilePath = (Path.GetExtension(destinationPath).ToLower() == ".xml");
 
-            if (!isFilePath && !isXmlFilePath)
+            if (!isMethodFolder && !isXmlFilePath)
             {
                 throw new ArgumentException("Method must end with a '.m' extension");
             }
 
             string destinationFilePath = null;
-            if (isFilePath)
+            if (isMethodFolder)
             {
                 // For a ".m" path the file goes to <path>/DaMethod/ImsBrowser/browser.xml; for
                 // example "A.m" gives "A.m/DaMethod/ImsBrowser/browser.xml".

@@ -835,7 +835,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 }
 
                 long iflags = 1;
-                int util = 0;
+                int foundIdx = 0;
 
                 // Flag values of 2 or less, including negative ones, are treated as no powers. The
                 // result is then an all-zero coefficient array.
@@ -848,13 +848,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 // the set bits in order. For example, flags 0b1010 with coefficients {c1, c3} give
                 // coeffs[1] = c1 and coeffs[3] = c3. The loop stops after 16 powers or when the
                 // packed coefficients run out.
-                for (int index = 0; index < COEFF_COUNT && util < found; index++)
+                for (int index = 0; index < COEFF_COUNT && foundIdx < found; index++)
                 {
                     if ((pflags & iflags) > 0)
                     {
-                        coeffs[index] = foundCoeffs[util];
+                        coeffs[index] = foundCoeffs[foundIdx];
                         retCoeffCount = index;
-                        ++util;
+                        ++foundIdx;
                     }
                     iflags <<= 1;
                 }
@@ -1211,7 +1211,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             // Past the last frame, the slope comes from the last two times and frame number
             // `length` is pinned to the last time. For rtArray {0.5, 1.0, 1.5}: slope = 1 / 0.5 =
             // 2 frames per minute and intercept = 3 - 2 * 1.5 = 0, so 2.0 minutes maps to frame 4.
-            int length = (int)m_rtArray.Length;
+            int length = m_rtArray.Length;
             double rt1 = m_rtArray[length - 2];
             double rt2 = m_rtArray[length - 1];
             slope = 1.0 / (rt2 - rt1);

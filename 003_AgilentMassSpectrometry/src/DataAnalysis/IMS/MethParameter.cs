@@ -103,7 +103,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                 }
                 else
                 {
-                    m_value = (T)src.m_value;
+                    m_value = src.m_value;
                 }
             }
         }
@@ -254,23 +254,23 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         {
             // perform type checking including allowedValues
 
-            bool failedTypeCheck = false;
+            bool passedTypeCheck = false;
 
             if (newValue != null)
             {
                 // check for type equivalence
                 if (m_typeOfT == newValue.GetType())
                 {
-                    failedTypeCheck = true;
+                    passedTypeCheck = true;
                 }
 
                 // special case for interface types if value is sub type of interface we take hit for unboxing the value
                 else if (m_typeOfT.IsInterface && (newValue is T))
                 {
-                    failedTypeCheck = true;
+                    passedTypeCheck = true;
                 }
 
-                if (!failedTypeCheck)
+                if (!passedTypeCheck)
                 {
                     throw new System.InvalidOperationException("specified value is not of type " + m_typeOfT.ToString());
                 }
@@ -880,8 +880,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             {
                 // make sure type T derives from System.ICloneable
                 TypeFilter myInterfaceFilter = new TypeFilter(MethParameter<T>.MyInterfaceFilter);
-                Type[] icefaces = m_typeOfT.FindInterfaces(myInterfaceFilter, typeof(ICloneable));
-                if (icefaces.Length == 0)
+                Type[] typeInterfaces = m_typeOfT.FindInterfaces(myInterfaceFilter, typeof(ICloneable));
+                if (typeInterfaces.Length == 0)
                 {
                     throw new System.InvalidOperationException("A reference type for MethParameter<T> must derive from System.ICloneable");
                 }

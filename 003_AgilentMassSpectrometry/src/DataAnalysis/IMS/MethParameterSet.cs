@@ -624,7 +624,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
                 foreach (string key in sortedKeys)
                 {
-                    xmlIOParm = (m_parameters[key] as IMethParameterXmlIo);
+                    xmlIOParm = m_parameters[key];
                     xmlIOParm.WriteParameter(writer);
                 }
 
@@ -654,7 +654,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     // from the file keep their current values.
                     if (m_parameters.ContainsKey(usageKey))
                     {
-                        IMethParameterXmlIo innerParm = m_parameters[usageKey] as IMethParameterXmlIo;
+                        IMethParameterXmlIo innerParm = m_parameters[usageKey];
                         innerParm.ReadParameter(parameters);
                     }
                 }

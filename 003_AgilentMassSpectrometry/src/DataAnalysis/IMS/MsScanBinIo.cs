@@ -348,20 +348,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         foreach (KeyValuePair<Int16, IMsSpectrumFmt> kvp in fileHeader.SpectrumFormats)
         {
           // Write the Spectrum Format:
-          IMsSpectrumFmt two = kvp.Value;
-          m_binWriter.Write((int)two.ID);
-          m_binWriter.Write((int)two.MsStorageMode);
-          m_binWriter.Write((int)two.CompressionScheme);
-          m_binWriter.Write((int)two.XSamplingType);
-          m_binWriter.Write(two.NumValuesPerPoint);
-          for (int i = 0; i < two.NumValuesPerPoint; ++i)
+          IMsSpectrumFmt specFmt = kvp.Value;
+          m_binWriter.Write((int)specFmt.ID);
+          m_binWriter.Write((int)specFmt.MsStorageMode);
+          m_binWriter.Write((int)specFmt.CompressionScheme);
+          m_binWriter.Write((int)specFmt.XSamplingType);
+          m_binWriter.Write(specFmt.NumValuesPerPoint);
+          for (int i = 0; i < specFmt.NumValuesPerPoint; ++i)
           {
-            IMsValueFmt oneFmt1 = two.PointValueFmt(i);
-            m_binWriter.Write((int)oneFmt1.ID);
-            m_binWriter.Write((int)oneFmt1.DataValueType);
-            m_binWriter.Write((double)oneFmt1.ScaleFactor);
-            m_binWriter.Write((int)oneFmt1.FileValueDataType);
-            m_binWriter.Write((int)oneFmt1.StorageScheme);
+            IMsValueFmt valueFmt = specFmt.PointValueFmt(i);
+            m_binWriter.Write((int)valueFmt.ID);
+            m_binWriter.Write((int)valueFmt.DataValueType);
+            m_binWriter.Write(valueFmt.ScaleFactor);
+            m_binWriter.Write((int)valueFmt.FileValueDataType);
+            m_binWriter.Write((int)valueFmt.StorageScheme);
           }
         }
         // The stream length after the formats marks where the first scan record begins. For
@@ -480,80 +480,80 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
     protected virtual void VValidateSpectrumFmt(IMsScanBinHeader header, IMsSpectrumFmt specFmt)
     {
-      string std;
+      string msg;
       if (specFmt.ID <= 0)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.ILLEGAL_ID_VALUE, true);
-        throw new IOException(String.Format(std, "IMsSpectrumFmt"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.ILLEGAL_ID_VALUE, true);
+        throw new IOException(String.Format(msg, "IMsSpectrumFmt"));
       }
       if (header.SpectrumFormats.ContainsKey(specFmt.ID))
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.NONUNIQUE_ID, true);
-        throw new IOException(String.Format(std, "IMsSpectrumFmt", specFmt.ID));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.NONUNIQUE_ID, true);
+        throw new IOException(String.Format(msg, "IMsSpectrumFmt", specFmt.ID));
       }
       if (specFmt.MsStorageMode != MSStorageMode.SpecRecord && specFmt.MsStorageMode != MSStorageMode.SpmlList)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "IMsSpectrumFmt.MsStorageMode"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "IMsSpectrumFmt.MsStorageMode"));
       }
       if (specFmt.XSamplingType == XSamplingType.Undefined)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "IMsSpectrumFmt.XSamplingMode"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "IMsSpectrumFmt.XSamplingMode"));
       }
       // This can never fire, because Undefined sampling has already been rejected above.
       if (specFmt.NumValuesPerPoint < 2 && specFmt.XSamplingType == XSamplingType.Undefined)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "IMsSpectrumFmt.NumValuesPerPoint"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "IMsSpectrumFmt.NumValuesPerPoint"));
       }
       for (int i = 0; i < specFmt.NumValuesPerPoint; ++i)
       {
         IMsValueFmt oneValueFmt = specFmt.PointValueFmt(i);
         if (oneValueFmt.ID <= 0)
         {
-          std = BaseUtilities.GetResourceString(FAResourceKeys.ILLEGAL_ID_VALUE, true);
-          throw new IOException(String.Format(std, "ImsValueFmt"));
+          msg = BaseUtilities.GetResourceString(FAResourceKeys.ILLEGAL_ID_VALUE, true);
+          throw new IOException(String.Format(msg, "ImsValueFmt"));
         }
       }
     }
 
     protected virtual void VValidateHeaderInfo(IMsScanBinHeader header)
     {
-      string std;
+      string msg;
       if (header.FileType != FileType.Scans)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.BAD_FILE_TYPE, true);
-        throw new IOException(String.Format(std, header.FileType, FileType.Scans));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.BAD_FILE_TYPE, true);
+        throw new IOException(String.Format(msg, header.FileType, FileType.Scans));
       }
       // The format arguments here are FileVersion and the minimum version, reusing the
       // BAD_FILE_TYPE message.
       if (header.FileVersion > MAX_SUPPORTED_FILE_VERSION || header.FileVersion < MIN_SUPPORTED_FILE_VERSION)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.BAD_FILE_TYPE, true);
-        throw new IOException(String.Format(std, header.FileVersion, MIN_SUPPORTED_FILE_VERSION));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.BAD_FILE_TYPE, true);
+        throw new IOException(String.Format(msg, header.FileVersion, MIN_SUPPORTED_FILE_VERSION));
       }
       if (header.DeviceType == DeviceType.Undefined)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "MSScan.bin DeviceType"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "MSScan.bin DeviceType"));
       }
       if (header.SpectrumFormats == null || header.SpectrumFormats.Count <= 0)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "MSScan.bin number of spectrum formats"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "MSScan.bin number of spectrum formats"));
       }
       if (header.NumSpectraPerScan <= 0)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
-        throw new IOException(String.Format(std, "MSScan.bin number of spectra per scan"));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.UNSUPPORTED_VALUE, true);
+        throw new IOException(String.Format(msg, "MSScan.bin number of spectra per scan"));
       }
       // Each spectrum in a scan needs its own format, so there must be at least as many formats as
       // spectra per scan.
       if (header.NumSpectraPerScan > header.SpectrumFormats.Count)
       {
-        std = BaseUtilities.GetResourceString(FAResourceKeys.NOT_ENOUGH_FORMATS, true);
-        throw new IOException(String.Format(std));
+        msg = BaseUtilities.GetResourceString(FAResourceKeys.NOT_ENOUGH_FORMATS, true);
+        throw new IOException(String.Format(msg));
       }
     }
 
@@ -933,8 +933,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
       if (forceMessage || (pctToReport > m_lastReportedPct))
       {
         m_lastReportedPct = pctToReport;
-        ProgressEventArgs quants = new ProgressEventArgs(stage, message, pctToReport);
-        EventHelper.FireEventSynchronously(ProgressEvent, new object[] { this, quants });
+        ProgressEventArgs args = new ProgressEventArgs(stage, message, pctToReport);
+        EventHelper.FireEventSynchronously(ProgressEvent, new object[] { this, args });
       }
     }
 
@@ -1052,8 +1052,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
           // Scan IDs must be unique within the file. A duplicate aborts the whole read.
           if (data.ContainsKey(record.ScanId))
           {
-            string std2 = BaseUtilities.GetResourceString(FAResourceKeys.NONUNIQUE_ID, true);
-            throw new IOException(String.Format(std2, "MSScan record", record.ScanId));
+            string msg = BaseUtilities.GetResourceString(FAResourceKeys.NONUNIQUE_ID, true);
+            throw new IOException(String.Format(msg, "MSScan record", record.ScanId));
           }
           data.Add(record.ScanId, record);
 

@@ -567,14 +567,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
 
             if (m_schema.ContainsKey(MsScanHdrField.ScanRecordPadding))
             {
-                int padandLen = m_binHeader.ScanRecordPadding;
-                if (padandLen > 0)
+                int paddingLen = m_binHeader.ScanRecordPadding;
+                if (paddingLen > 0)
                 {
                     // The zero buffer is allocated once and reused. It is reallocated only if the
                     // header's padding length differs from its current length.
-                    if (m_padding == null || m_padding.Length != padandLen)
+                    if (m_padding == null || m_padding.Length != paddingLen)
                     {
-                        m_padding = new byte[padandLen];
+                        m_padding = new byte[paddingLen];
                     }
                     m_binWriter.Write(m_padding);
                 }
@@ -669,13 +669,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     continue;
                 }
 
-                // Values here are read in the file's native byte order, with no swapping.
-                bool swap = false;
+                // Values here are read without marking the field as having values.
+                bool setHasValues = false;
 
                 switch (field)
                 {
                     case MsScanHdrField.DDScanID1:
-                        ddScanId1 = GetAsInt32(binReader, field, swap);
+                        ddScanId1 = GetAsInt32(binReader, field, setHasValues);
                         // Zero is accepted as "no parent". Only negative ids are rejected.
                         if (ddScanId1 < 0)
                         {
@@ -683,21 +683,21 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         }
                         break;
                     case MsScanHdrField.DDScanID2:
-                        ddScanId2 = GetAsInt32(binReader, field, swap);
+                        ddScanId2 = GetAsInt32(binReader, field, setHasValues);
                         if (ddScanId2 < 0)
                         {
                             throw new InvalidDataException(Resources.InvalidDDScanID);
                         }
                         break;
                     case MsScanHdrField.DDScanID3:
-                        ddScanId3 = GetAsInt32(binReader, field, swap);
+                        ddScanId3 = GetAsInt32(binReader, field, setHasValues);
                         if (ddScanId3 < 0)
                         {
                             throw new System.IO.InvalidDataException(Resources.InvalidDDScanID);
                         }
                         break;
                     case MsScanHdrField.DDMzOfInterest:
-                        ddMzOfInt = GetAsDouble(binReader, field, swap);
+                        ddMzOfInt = GetAsDouble(binReader, field, setHasValues);
                         break;
                     default:    // we don't recognize the field
                         // we cannot simply skip an unrecognized field because we do not know the byte-size of it

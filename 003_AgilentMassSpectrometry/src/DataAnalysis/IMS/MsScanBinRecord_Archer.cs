@@ -65,9 +65,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
             m_fragmentationMode = (FragmentationMode)0;
             m_ionizationMode = (IonizationMode)0;
             // Polarity, MS level and scan type start at named enum values rather than a raw zero.
-            m_ionPolarity = (IonPolarity)IonPolarity.Unassigned;
-            m_msLevel = (MSLevel)MSLevel.MS;
-            m_msScanType = (MSScanType)MSScanType.Unspecified;
+            m_ionPolarity = IonPolarity.Unassigned;
+            m_msLevel = MSLevel.MS;
+            m_msScanType = MSScanType.Unspecified;
 
             // null for two spec params
             m_peakParams = null;

@@ -468,7 +468,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         foreach (KeyValuePair<short, IImsFrameMethod> imsFrameMeth in methData)
                         {
                             // reach into the "frame function" for what we need to access specific "by file" meth information
-                            IImsFrameMethod methXml = imsFrameMeth.Value as IImsFrameMethod;
+                            IImsFrameMethod methXml = imsFrameMeth.Value;
                             // extract the sampling period and drift range
                             if (massSpecSamplingPeriodMs == 0.0)
                             {
@@ -493,7 +493,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         double scanTime = double.NaN;
                         foreach (KeyValuePair<int, IMsScanInfo> scanNumInfoPair in scanInfoCollection)
                         {
-                            IMsScanInfo scanInfo = scanNumInfoPair.Value as IMsScanInfo;
+                            IMsScanInfo scanInfo = scanNumInfoPair.Value;
                             // Frame scans are left out, so the acquisition-time axis is built only
                             // from the individual non-frame scans and their base peak m/z.
                             if (!scanInfo.IsFrameScan)
@@ -573,8 +573,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     Boolean bothArraysMatch = true;
                     for (Int32 i = 0; i < frameNumArray.Length; i++)
                     {
-                        Int32 int32FrameNumber = (Int32)frameNumArray[i];
-                        if (int32FrameNumber != m_lastFrameUnitConverterFrameNumArray[i])
+                        if (frameNumArray[i] != m_lastFrameUnitConverterFrameNumArray[i])
                         {
                             bothArraysMatch = false;
                             break;

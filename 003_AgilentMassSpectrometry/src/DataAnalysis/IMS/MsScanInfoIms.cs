@@ -74,7 +74,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         {
             // Frame scans report BaseAbund and TFS scans report BasePeakAbundance. The setter
             // writes the same field the getter reads.
-            get { return m_isFrameScan ? (double) m_scan.BaseAbund : (double) m_scan.BasePeakAbundance; }
+            get { return m_isFrameScan ? m_scan.BaseAbund : m_scan.BasePeakAbundance; }
             set
             {
                 // Rejects values outside int range before the (int) casts, which would otherwise
