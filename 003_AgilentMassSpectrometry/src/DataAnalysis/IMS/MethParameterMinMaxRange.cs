@@ -106,12 +106,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
         }
         protected override bool VLimitEqual( IMethParameter<IRange<T>> src )
         {
-            MethParameterMinMaxRange<T> otherRange = src as MethParameterMinMaxRange<T>;
-            if( otherRange == null )
-            {
-                return false;
-            }
-            return object.Equals( m_limits, otherRange.m_limits );
+            return src is MethParameterMinMaxRange<T> && base.VLimitEqual( src );
         }
 
         /// <summary>
