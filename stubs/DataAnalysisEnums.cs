@@ -2,8 +2,7 @@
 // Agilent.MassSpectrometry.DataAnalysis (the vendor's assembly is not available).
 // The numbers are this project's choice, made once: they are the values written to and read from
 // data files. Members that different files spell differently share one value; the enums that have a
-// MIDAC twin (DevType, Polarity, Ionization, MsLevel, MsScanType, MsStorageMode) keep its numbers,
-// but for IonizationMode.Mixed, which must stay apart from Unassigned (0, MIDAC's Mixed).
+// MIDAC twin (DevType, Polarity, Ionization, MsLevel, MsScanType, MsStorageMode) keep its numbers.
 namespace Agilent.MassSpectrometry.DataAnalysis
 {
     public enum AcqStatus

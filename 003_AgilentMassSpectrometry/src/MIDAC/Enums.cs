@@ -81,12 +81,8 @@ namespace Agilent.MassSpectrometry.MIDAC
     [Flags]
     public enum Ionization
     {
-        /// <summary>
-        /// Unspecified and Mixed share 0, so they cannot be told apart, and HasFlag(Mixed) is true
-        /// for every value.
-        /// </summary>
         Unspecified = 0,
-        Mixed = 0,
+        Mixed = 0x0001,
         EI = 0x0002,
         CI = 0x0004,
         Maldi = 0x0008,
