@@ -254,9 +254,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                         xw.WriteElementString("ImsTrapTime", fm.ImsTrapTime.ToString(ci));
                     }
 
-                    // MIXED is treated as the unset value and is not written, so reading the file
-                    // back gives the reader's default instead.
-                    if (fm.IonizationMode != IonizationMode.MIXED)
+                    if (fm.IonizationMode != IonizationMode.None)
                     {
                         if (firstEntry)
                         {
