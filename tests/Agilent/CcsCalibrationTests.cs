@@ -1,3 +1,4 @@
+using System.IO;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.MIDAC;
 using Xunit;
@@ -37,6 +38,12 @@ namespace Tests.Agilent
             Assert.Equal(2.5, reader.TFix);
             Assert.Equal(0.25, reader.Beta);
             Assert.Equal(4.0026, reader.DriftGasMass);
+
+            // A new instrument default (its folder here in the data folder) leaves the override in force.
+            ((ImsCcsCalIo)calIo).m_instDefaultImsCalPath = Path.Combine(dataFile, "DefaultImsCal.xml");
+            calIo.WriteInstrumentDefaultSingleFieldCcsCoefficients(3.5, 0.35, "N2", 28.006148);
+            Assert.True(File.Exists(Path.Combine(dataFile, "DefaultImsCal.xml")));
+            Assert.Equal(2.5, calIo.TFix);
 
             // The pressure factor goes to every IMS data folder of the list; the others are named.
             string nonIms = TestData.Copy("NonIms.d");

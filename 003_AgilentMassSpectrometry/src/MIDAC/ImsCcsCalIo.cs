@@ -654,11 +654,10 @@ public class ImsCcsCalIo : ImsCcsInfoReader, IImsCcsCalIo
             } // end if previous inst default cal file exists
 
             WriteCalFile(m_instDefaultImsCalPath, false, pressureFactor, newTfix, newBeta, newGasFormula, newGasMass);
-            // we should save this value, because file will be overridden - pass it back.
-            m_fileOverrideBeta = newBeta;
-            m_fileOverrideTFix = newTfix;
-            m_fileOverrideDGMass = newGasMass;
-            m_fileOverrideDGFormula = newGasFormula;
+            m_instDefaultBeta = newBeta;
+            m_instDefaultTFix = newTfix;
+            m_instDefaultDGMass = newGasMass;
+            m_instDefaultDGFormula = newGasFormula;
             // Clears the effective coefficients so the next GetSingleFieldCcsCoefficients call
             // resolves them again.
             Beta = double.NaN;
