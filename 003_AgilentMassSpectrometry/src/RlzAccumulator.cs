@@ -92,9 +92,28 @@ namespace Agilent.MassSpectrometry
             ++m_numAddends;
             if (m_accumulator == null)
             {
-                // The first addend is kept by reference and is not scaled: scaleFactor has no
-                // effect on it.
+                // The first addend is kept by reference, or copied with its values scaled (and
+                // truncated) as AddToCurrent scales the later ones.
                 m_accumulator = addend;
+                if (addend != null && scaleFactor != 1.0)
+                {
+                    int firstBin = addend.FirstBin();
+                    int prevBin = firstBin;
+                    int bin, abund;
+                    List<Int32> outData = new List<Int32> { 0, 0 };
+                    addend.Reset();
+                    while (addend.Next(out bin, out abund))
+                    {
+                        if (bin > prevBin)
+                        {
+                            outData.Add(prevBin - bin);
+                        }
+                        outData.Add((int)(abund * scaleFactor));
+                        prevBin = bin + 1;
+                    }
+                    outData[0] = (Int32)(0xA0000000L | ((prevBin - firstBin) & 0x0fffffff));
+                    m_accumulator = new RlzIntIterator(2, firstBin, outData.ToArray());
+                }
             }
             else if (addend != null)
             {
