@@ -56,7 +56,25 @@ namespace Tests.Agilent
             Assert.Equal(0.2, details.AcqTimeRanges[0].Max, 9);
             Assert.Equal(20, details.FragmentationEnergyRange.Max);
             Assert.Equal(FragmentationClass.Mixed, details.FragmentationClass);
+            Assert.Equal(Ionization.EI, details.IonizationMode);
             access.Close();
+
+            // With frame 2's method set to ESI the two frames' ionization is mixed.
+            string dataFile = TestData.Copy("Sample.d");
+            string methods = Path.Combine(dataFile, "AcqData", "IMSFrameMeth.xml");
+            string text = File.ReadAllText(methods);
+            int frame2Mode = text.LastIndexOf("<IonizationMode>2");
+            File.WriteAllText(methods, text.Substring(0, frame2Mode) + "<IonizationMode>64" + text.Substring(frame2Mode + 17));
+            access = BdaMsFileAccess.GetImsFileAccessor(dataFile);
+            access.FillExtractDetails(new[] { 1, 2 }, 2, 3, access.FileInfo.FileUnitConverter, AbundanceMeasure.Sum, AbundanceMeasure.Sum, ref details);
+            Assert.Equal(Ionization.Mixed, details.IonizationMode);
+            access.Close();
+
+            // Scaled adds weigh the first spectrum as they weigh the next: half of each, summed.
+            RlzAccumulator weighted = new RlzAccumulator(AbundanceMeasure.Sum);
+            weighted.ScaleAndAdd(new RlzIntIterator(2, 42, new[] { RlzIntIterator.HeaderMark | 3, 0, 40, 160, 40 }), 0.5);
+            weighted.ScaleAndAdd(new RlzIntIterator(2, 42, new[] { RlzIntIterator.HeaderMark | 3, 0, 40, 160, 40 }), 0.5);
+            Assert.Equal(new[] { 40, 160, 40 }, Values(weighted.Result, 42));
         }
 
         [Fact]
