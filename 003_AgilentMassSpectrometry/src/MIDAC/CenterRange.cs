@@ -332,10 +332,10 @@ namespace Agilent.MassSpectrometry.MIDAC
       T min = (T)Convert.ChangeType(minVal, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
       T max = (T)Convert.ChangeType(maxVal, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
 
-      // The centre is stored before SetMinMax, which resets it to the midpoint.
       m_centerValue = center;
       m_centerSet = true;
-      // SetMinMax here goes through the base class rather than the interface.
+      // SetMinMax here goes through the base class rather than the interface, so it sets the
+      // limits alone and the centre stays.
       SetMinMax(min, max);
     }
 

@@ -329,12 +329,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.IMS
                     // one frame share a single timestamp.
                     if (scnRec.IsFrameSpectrum)
                     {
-                        // combined mobility frame spectrum profile
+                        // individual drift bin spectrum (drift bin above 0)
                         indexInfo.Add(new IndexInfo(scnRec.ScanId, scnRec.DriftBin, imsHdr.FrameScanTime));
                     }
                     else
                     {
-                        // individual drift bin spectrum
+                        // combined mobility frame spectrum profile
                         indexInfo.Add(new IndexInfo(scnRec.ScanId, 0, imsHdr.FrameScanTime));
                     }
                 }
